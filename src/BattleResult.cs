@@ -6,8 +6,8 @@ public class BattleResult
 	/// <summary>
 	/// The values the result field is compared against: 0 for a loss, 1 for a win.
 	/// </summary>
-	public static int RESULT_LOSE = 0;
-	public static int RESULT_WIN = 1;
+	public const int RESULT_LOSE = 0;
+	public const int RESULT_WIN = 1;
 	public int result;
 	public int nextFlag;
 	public List<UserCardData> userCardDatas;

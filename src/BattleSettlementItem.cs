@@ -77,7 +77,7 @@ public class BattleSettlementItem : MonoBehaviour
         List<UserEquipment> userEquipments = battleResult.settlement.userEquipments;
         foreach (UserEquipment userEquipment in userEquipments)
         {
-            Item.sprite = ResourcesManager.Instance.getSprite("equipment/", userEquipment.equipmentid);
+            this.Item.sprite = ResourcesManager.Instance.getSprite("equipment/", userEquipment.equipmentid);
             Number.text = "x" + userEquipment.addnumber;
             Image Item = Instantiate(this.Item, this.Item.transform.position, this.Item.transform.rotation, ItemList);
             Item.gameObject.SetActive(true);

@@ -1225,6 +1225,19 @@ public abstract class NetCallBack
         }
     }
 }
+
+/// <summary>
+/// Called by a command's updateData with the reply code and the results it read.
+/// </summary>
+public delegate void NetCallBackAction(string code, params object[] objects);
+
+/// <summary>
+/// Every command implements it; NetFunc.link hands it the reply.
+/// </summary>
+public interface NetCallBackUpdateData
+{
+    void updateData(string code, JsonData jsondata);
+}
  
 
 //宴会

@@ -6,6 +6,11 @@ using System.Security.Cryptography;
 using System.IO;
 
 /// <summary>
+/// 更新进度回调 progress 0-1
+/// </summary>
+public delegate void LoadCallBackAction(float progress);
+
+/// <summary>
 /// 资源更热新工具
 /// </summary>
 internal class Solsavik_ResUpdater
