@@ -1,4 +1,5 @@
 // Stand-in for the game engine's networking (UnityWebRequest, WWW, WWWForm): real HTTP with System.Net.Http; written from the calls in src/.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -47,7 +48,7 @@ namespace UnityEngine
         {
             try
             {
-                using (HttpResponseMessage response = await UnityWebRequest.Client.GetAsync(url))
+                using (HttpResponseMessage response = await UnityWebRequest.Client.GetAsync(UnityWebRequest.Route(url)))
                 {
                     bytes = await response.Content.ReadAsByteArrayAsync();
                     text = Encoding.UTF8.GetString(bytes);
@@ -89,6 +90,20 @@ namespace UnityEngine.Networking
     {
         // One client for the whole process; cookies travel only in the headers the caller sets.
         internal static readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseCookies = false });
+        /// <summary>Setting: hosts that requests reach on another host instead (the start points the servers that
+        /// the code names at this machine).</summary>
+        public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>();
+
+        internal static string Route(string url)
+        {
+            UriBuilder uri = new UriBuilder(url);
+            string host;
+            if (Hosts.TryGetValue(uri.Host, out host))
+            {
+                uri.Host = host;
+            }
+            return uri.Uri.ToString();
+        }
 
         private readonly string url;
         private readonly WWWForm form;
@@ -101,7 +116,7 @@ namespace UnityEngine.Networking
 
         private UnityWebRequest(string url, WWWForm form)
         {
-            this.url = url;
+            this.url = Route(url);
             this.form = form;
         }
 
