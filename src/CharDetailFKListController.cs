@@ -20,6 +20,8 @@ public class CharDetailFKListController : MonoBehaviour
     {
         for (int i = 0; i < TempItemList.Count; i++)
         {
+            // Hidden at once: Destroy only takes effect at the end of the frame.
+            TempItemList[i].gameObject.SetActive(false);
             Destroy(TempItemList[i].gameObject);
         }
         TempItemList.Clear();
