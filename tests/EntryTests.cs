@@ -226,12 +226,12 @@ public class EntryTests
             Assert.True(d.BgDialog.enabled);
             Assert.Equal("bg_shrine", d.BgDialog.sprite.name);
             Assert.Equal("ATH000101", d.CharImageR.sprite.name);
-            p.Do("wait 0.25", "click DialogPopWinController/ActionButton", "click DialogPopWinController/ActionButton");
+            p.Do("wait 0.25", "click DialogPopWinController/ActionButton");
             Assert.Equal("是的，请多关照。", d.TextDialog.text);
             Assert.True(d.CharNameL.enabled && !d.CharNameR.enabled);
             Assert.Equal("测试者", d.CharNameL.text);
             Assert.False(d.BgDialog.enabled);
-            p.Do("wait 0.25", "click DialogPopWinController/ActionButton");
+            p.Do("wait 0.25", "click DialogPopWinController/ActionButton", "click DialogPopWinController/ActionButton");
             Assert.Equal("那就先去看看委托板吧。", d.TextDialog.text);
             Assert.Equal(0, PlayerPrefs.GetInt("firstLogin", 0));
             p.Do("wait 0.25", "click DialogPopWinController/ActionButton");
