@@ -273,7 +273,7 @@ public class WarehouseUsePop : MonoBehaviour
             string loyalty = string.Empty;
             if(num> 0)
             {
-                loyalty = GobleMessage.loyalty_add + num;
+                loyalty = string.Format(GobleMessage.loyalty_add, userCardData.baseData.cardname, num);
             }
             GameManager.Instance.ShowSystemPoin(string.Format(GobleMessage.get, userCardData.baseData.cardname,userEquipment.equipmentData.equipmentname, giftNumber) + loyalty);
             WarehouseController.ReUpdate();
