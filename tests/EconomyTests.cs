@@ -25,7 +25,7 @@ public class EconomyTests
         string[] lines = show.Split('\n');
         int from = System.Array.FindIndex(lines, l => l.Contains(after));
         string[] found = lines.Skip(from).Where(l => l.Contains(text)).ToArray();
-        Assert.True(found.Length > nth, text + " not in:\n" + p.Log);
+        Assert.True(found.Length > nth, text + " not in:\n" + show + p.Log);
         return found[nth].Split(' ')[0];
     }
 
@@ -46,6 +46,7 @@ public class EconomyTests
     {
         p.Do("call HomeMainController.QuestScene");
         Screen(p, "QuestScene", "QuestScene");
+        p.WaitFor(() => p.Find<QuestController>().TrfGroup.childCount > 0);
         p.Do("click " + Nr(p, "QuestItem(Clone)/BtnClick"));
         p.Idle();
         p.Do("click DialogPopWinController/SkipButton", "call HomeTopController.OnBtnClick");
@@ -110,9 +111,10 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 14: the type choice: only the first banquet offered without ATH0002; too dear or unknown → message; back.</summary>
+    /// <summary>Job 14: the type choice (only the first banquet without ATH0002; too dear or unknown → message; back), and the host
+    /// picker's pages of 10, wrapping both ways, the page kept between openings.</summary>
     [Fact]
-    public void BanquetTypeChoiceChecksGoldAndFood()
+    public void BanquetTypeChoiceAndHostPickerPages()
     {
         using (Player p = Home())
         {
@@ -131,16 +133,7 @@ public class EconomyTests
             Assert.Equal("banquet_name_type3", b.ImageType.sprite.name);
             p.Do("call BanquetMainController.onBanquetDetailBack", "wait 0.4");
             Assert.True(b.BanquetType.activeSelf && !b.BanquetDetail.activeSelf);
-        }
-    }
 
-    /// <summary>Job 14: the host picker: pages of 10, wrapping both ways, the page kept between openings.</summary>
-    [Fact]
-    public void BanquetHostPickerPagesWrap()
-    {
-        using (Player p = Home())
-        {
-            Banquet(p);
             UserCardData one = PlayerData.Instance.getUserCardDataById("ATH0001");
             for (int i = 0; i < 11; i++)
             {
@@ -197,6 +190,202 @@ public class EconomyTests
             Assert.Contains("【妖精契约】不足，无法快速筹备。", Notices(p));
             Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
             Assert.Equal(2, PlayerData.Instance.UserBanquet.banquet_state);
+        }
+    }
+
+    private static DevelopController Develop(Player p)
+    {
+        p.Do("call HomeMainController.DevelopScene");
+        Screen(p, "DevelopScene", "DevelopScene");
+        return p.Find<DevelopController>();
+    }
+
+    private static DevelopItem[] Rows(DevelopController d)
+    {
+        return Enumerable.Range(0, d.TrfGroup.childCount).Select(i => d.TrfGroup.GetChild(i).GetComponent<DevelopItem>()).ToArray();
+    }
+
+    private static string[] Needs(DevelopItem row)
+    {
+        return Enumerable.Range(0, row.TrfGroup.childCount).Select(i => row.TrfGroup.GetChild(i).GetComponent<DevelopNeedItem>().TextCount)
+            .Select(t => t.text + (t.color == Color.red ? " red" : "")).ToArray();
+    }
+
+    /// <summary>Job 15: develop a blueprint → DevelopCommand → the reward pop-up; gold and materials paid, rows redrawn.</summary>
+    [Fact]
+    public void DevelopMakesItemAndPays()
+    {
+        using (Player p = Home())
+        {
+            DevelopController d = Develop(p);
+            Assert.Equal(new[] { "10/3", "5/2" }, Needs(Rows(d)[0]));
+            p.Do("click " + Nr(p, "BtnDevelop"));
+            p.Idle();
+            SettlementPopwinController s = p.GM.SettlementPopwinController;
+            Assert.True(s.EquipmentObject.activeInHierarchy);
+            Assert.Equal("御币", s.EquipmentName.text);
+            Assert.Equal(1, Count("10002"));
+            Assert.Equal(new[] { 7, 3 }, new[] { Count("13001"), Count("13003") });
+            Assert.Contains("HomeTopController/Gold [Text] text=\"2800\"", p.Do("show"));
+            Assert.Equal(new[] { "7/3", "3/2" }, Needs(Rows(d)[0]));
+            Assert.Equal(new[] { "3/2" }, Needs(Rows(d)[1]));
+            p.Do("wait 0.4", "click SettlementPopwinController/ActionButton");
+            p.WaitFor(() => !s.gameObject.activeSelf);
+        }
+    }
+
+    /// <summary>Job 15: the 7 categories wrap both ways, each with its picture, character and blueprints; short needs in red do nothing.</summary>
+    [Fact]
+    public void DevelopCategoriesWrapAndShortNeedsAreRed()
+    {
+        using (Player p = Home())
+        {
+            DevelopController d = Develop(p);
+            p.Do("call DevelopController.BtnLeftClick", "wait 0.1");
+            Assert.Equal(new[] { "develop_type6", "ATH000701" }, new[] { d.ImageType.sprite.name, d.ImageChar.sprite.name });
+            Assert.Equal(new[] { "点心", "妖精契约" }, Rows(d).Select(r => r.TextName.text));
+            p.Do("call DevelopController.BtnRightClick", "call DevelopController.BtnRightClick", "wait 0.1");
+            Assert.Equal(new[] { "develop_type1", "ATH000201" }, new[] { d.ImageType.sprite.name, d.ImageChar.sprite.name });
+            DevelopItem row = Rows(d).Single();
+            Assert.Equal(new[] { "八卦炉", "Lv:2", "400" }, new[] { row.TextName.text, row.TextLv.text, row.TextGold.text });
+            Assert.Equal(new[] { "5/6 red", "10/2" }, Needs(row));
+            Assert.False(row.canDevelop);
+            p.Do("click " + Nr(p, "BtnDevelop"));
+            Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
+            Assert.Equal(3000, PlayerData.Instance.UserResources.gold);
+            for (int i = 0; i < 6; i++)
+            {
+                p.Do("call DevelopController.BtnRightClick");
+            }
+            p.Do("wait 0.1");
+            Assert.Equal(new[] { "develop_type0", "ATH000101" }, new[] { d.ImageType.sprite.name, d.ImageChar.sprite.name });
+        }
+    }
+
+    private static WarehouseUsePop Warehouse(Player p, int tab, string item)
+    {
+        Screen(p, "WarehouseScene", "WarehouseScene");
+        p.Do("call WarehouseController.onBtClick " + tab, "wait 0.1");
+        p.Do("click " + Nr(p, "BtnClick", "text=\"" + item + "\""));
+        return p.Find<WarehouseUsePop>();
+    }
+
+    private static string Shown(Component c)
+    {
+        return c.gameObject.activeInHierarchy ? c.name : "";
+    }
+
+    /// <summary>Job 16: tabs by type; the pop-up shows the item's data and only the buttons its flags allow.</summary>
+    [Fact]
+    public void WarehouseTabsAndItemButtonsFollowFlags()
+    {
+        using (Player p = Home())
+        {
+            WarehouseUsePop use = Warehouse(p, 5, "点心");
+            WarehouseController w = p.Find<WarehouseController>();
+            Assert.Equal(new[] { false, false, false, false, true }, w.TrfBtnSelectedArray.Select(t => t.gameObject.activeSelf));
+            Assert.Equal(new[] { "茶叶", "点心", "妖精契约" }, Enumerable.Range(0, w.TrfGroup.childCount)
+                .Select(i => w.TrfGroup.GetChild(i).GetComponent<WarehouseItem>().TextName.text));
+            Assert.Equal(new[] { "点心", "x2", "0", "女仆喜欢的点心。", "好感度+2", "14002" },
+                new[] { use.TextName.text, use.TextCount.text, use.TextPrice.text, use.TextDes.text, use.TextSX.text, use.ImageIcon.sprite.name });
+            Assert.Equal(new[] { "", "BtnNormalGift" }, new[] { Shown(use.BtnNormalSell), Shown(use.BtnNormalGift) });
+            p.Do("click " + Nr(p, "BtnClick", "text=\"妖精契约\""));
+            Assert.Equal(new[] { "BtnNormalSell", "" }, new[] { Shown(use.BtnNormalSell), Shown(use.BtnNormalGift) });
+            p.Do("call WarehouseController.onBtClick 3", "wait 0.1");
+            p.Do("click " + Nr(p, "BtnClick", "text=\"伤药\""));
+            Assert.Equal(new[] { "伤药", "x3" }, new[] { use.TextName.text, use.TextCount.text });
+            p.Do("call WarehouseController.onBtClick 1", "wait 0.1");
+            p.Do("click " + Nr(p, "BtnClick", "text=\"木刀\""));
+            Assert.Equal(new[] { "BtnNormalSell", "BtnNormalGift" }, new[] { Shown(use.BtnNormalSell), Shown(use.BtnNormalGift) });
+            Assert.True(w.TrfBtnSelectedArray[0].gameObject.activeSelf && !w.TrfBtnSelectedArray[4].gameObject.activeSelf);
+        }
+    }
+
+    /// <summary>Job 16: sell many: keypad digits clamped to the stock, backspace, confirm → SellCommand → resource pop-up, list redrawn.</summary>
+    [Fact]
+    public void WarehouseSellManyByKeypad()
+    {
+        using (Player p = Home())
+        {
+            WarehouseUsePop use = Warehouse(p, 5, "茶叶");
+            p.Do("call WarehouseUsePop.OnBtnNormalSellClick");
+            Assert.True(use.TrfSell.gameObject.activeSelf && !use.TrfNoamal.gameObject.activeSelf);
+            p.Do("call WarehouseUsePop.OnBtnSellClick");
+            Assert.False(p.GM.GeneralOptionPopwinController.gameObject.activeSelf);
+            foreach ((int key, string text) in new[] { (1, "1"), (2, "5"), (-1, "0"), (3, "3") })
+            {
+                p.Do("call WarehouseUsePop.OnBtnNumberClick " + key);
+                Assert.Equal(text, use.TextCurrSellCount.text);
+            }
+            p.Do("call WarehouseUsePop.OnBtnSellClick");
+            Assert.Equal("是否出售[茶叶x3]", p.GM.GeneralOptionPopwinController.Content.text);
+            Call(p, "GeneralOptionPopwinController.OnConfirmClick");
+            Assert.Equal("45", p.GM.SettlementResPopWinController.TextGold.text);
+            Assert.True(p.GM.SettlementResPopWinController.gameObject.activeSelf && use.gameObject.activeSelf);
+            Assert.Equal(new[] { "x2", "0" }, new[] { use.TextCount.text, use.TextCurrSellCount.text });
+            string show = p.Do("show");
+            Assert.Contains("WarehouseItem(Clone)/TextCount [Text] text=\"x2\"", show);
+            Assert.Contains("HomeTopController/Gold [Text] text=\"3045\"", show);
+        }
+    }
+
+    /// <summary>Job 16: the last one sold (confirm, no keypad: the pop-up closes, the row goes), and a weapon or armour given one at a
+    /// time (no keypad) → GiftCommand → "obtained" notice with the loyalty gain.</summary>
+    [Fact]
+    public void WarehouseLastOneSoldOrGivenWithoutKeypad()
+    {
+        using (Player p = Home())
+        {
+            WarehouseUsePop use = Warehouse(p, 1, "木刀");
+            WarehouseController w = p.Find<WarehouseController>();
+            p.Do("call WarehouseUsePop.OnBtnNormalSellClick");
+            Assert.Equal("是否出售[木刀x1]", p.GM.GeneralOptionPopwinController.Content.text);
+            Assert.False(use.TrfSell.gameObject.activeSelf);
+            Call(p, "GeneralOptionPopwinController.OnConfirmClick");
+            p.Do("wait 0.1");
+            Assert.False(use.gameObject.activeSelf);
+            Assert.Equal(0, w.TrfGroup.childCount);
+            Assert.Equal("50", p.GM.SettlementResPopWinController.TextGold.text);
+            Assert.Equal(3050, PlayerData.Instance.UserResources.gold);
+
+            p.Do("call WarehouseController.onBtClick 2", "wait 0.1");
+            p.Do("click " + Nr(p, "BtnClick", "text=\"护符\""));
+            p.Do("call WarehouseUsePop.OnBtnNoamalGiftClick");
+            Assert.False(use.TrfGift.gameObject.activeSelf);
+            Assert.True(use.actorListMiniController.gameObject.activeSelf);
+            p.Do("call CharHeadMiniController.ButtonClick");
+            Assert.Equal("是否要赠送[巫女][护符x1]", p.GM.GeneralOptionPopwinController.Content.text);
+            Call(p, "GeneralOptionPopwinController.OnConfirmClick");
+            Assert.Contains("<color=green>巫女</color>获得[护符x1]<color=green>巫女</color>好感度增加1", Notices(p));
+            Assert.False(use.gameObject.activeSelf);
+            Assert.Equal(1, PlayerData.Instance.getUserCardDataById("ATH0001").loyalty);
+            Assert.NotNull(PlayerData.Instance.getUserCardEquipmentById("ATH0001", "11001"));
+            p.Do("wait 0.1");
+            Assert.Equal(0, w.TrfGroup.childCount);
+        }
+    }
+
+    /// <summary>Job 16: gift many by keypad; an item for another character → message, nothing sent.</summary>
+    [Fact]
+    public void WarehouseGiftByKeypadAndOnlyToItsCharacter()
+    {
+        using (Player p = Home())
+        {
+            WarehouseUsePop use = Warehouse(p, 5, "点心");
+            p.Do("call WarehouseUsePop.OnBtnNoamalGiftClick", "call WarehouseUsePop.OnBtnGiftClick");
+            Assert.True(use.TrfGift.gameObject.activeSelf && !use.actorListMiniController.gameObject.activeSelf);
+            p.Do("call WarehouseUsePop.OnBtnNumberClick 1", "call WarehouseUsePop.OnBtnGiftClick", "call CharHeadMiniController.ButtonClick");
+            Assert.Contains("此物品只能赠送给<color=green>女仆</color>", Notices(p));
+            Assert.False(p.GM.GeneralOptionPopwinController.gameObject.activeSelf);
+            p.Do("click " + Nr(p, "BtnClick", "text=\"茶叶\""), "call WarehouseUsePop.OnBtnNoamalGiftClick");
+            p.Do("call WarehouseUsePop.OnBtnNumberClick 9", "call WarehouseUsePop.OnBtnNumberClick -1", "call WarehouseUsePop.OnBtnNumberClick 2");
+            Assert.Equal("2", use.TextCurrGiftCount.text);
+            p.Do("call WarehouseUsePop.OnBtnGiftClick", "wait 0.1", "call CharHeadMiniController.ButtonClick");
+            Assert.Equal("是否要赠送[巫女][茶叶x2]", p.GM.GeneralOptionPopwinController.Content.text);
+            Call(p, "GeneralOptionPopwinController.OnConfirmClick");
+            Assert.Contains("<color=green>巫女</color>获得[茶叶x2]<color=green>巫女</color>好感度增加2", Notices(p));
+            Assert.Equal(3, Count("14001"));
+            Assert.Contains("WarehouseItem(Clone)/TextCount [Text] text=\"x3\"", p.Do("wait 0.1", "show"));
         }
     }
 }
