@@ -18,7 +18,6 @@ public class EconomyTests
         p.Idle();
     }
 
-    /// <summary>The number in `show` of the nth line holding text, counted from the first line holding after.</summary>
     private static string Nr(Player p, string text, string after = "", int nth = 0)
     {
         string show = p.Do("show");
@@ -41,7 +40,6 @@ public class EconomyTests
         p.Idle();
     }
 
-    /// <summary>Accepts quest 1001 in the quest screen, goes home and opens the banquet.</summary>
     private static BanquetMainController Banquet(Player p)
     {
         p.Do("call HomeMainController.QuestScene");
@@ -56,7 +54,6 @@ public class EconomyTests
         return p.Find<BanquetMainController>();
     }
 
-    /// <summary>Prepares a banquet of that type, prepares it fast and hands it in: the reward pop-up shows.</summary>
     private static void Hold(Player p, BanquetMainController b, int type)
     {
         p.Do("call BanquetMainController.onBanquetTypeClick " + type, "wait 0.3", "click ButtonYHZB");
@@ -111,8 +108,7 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 14: the type choice (only the first banquet without ATH0002; too dear or unknown → message; back), and the host
-    /// picker's pages of 10, wrapping both ways, the page kept between openings.</summary>
+    /// <summary>Job 14: the type choice (only the first banquet without ATH0002; too dear or unknown → message; back), and the host picker's pages of 10, wrapping both ways, the page kept between openings.</summary>
     [Fact]
     public void BanquetTypeChoiceAndHostPickerPages()
     {
@@ -122,10 +118,11 @@ public class EconomyTests
             Assert.Equal(new[] { true, false, false, false }, b.buttons.Select(x => x.gameObject.activeSelf));
             foreach (string type in new[] { "4", "9" })
             {
-                p.GM.SureOptionPopwinController.gameObject.SetActive(false);
                 p.Do("call BanquetMainController.onBanquetTypeClick " + type, "wait 0.3");
                 Assert.Equal("当前的金钱和食物不足以筹备这样的宴会。", p.GM.SureOptionPopwinController.Content.text);
-                Assert.True(p.GM.SureOptionPopwinController.gameObject.activeSelf && b.BanquetType.activeSelf);
+                Assert.True(p.GM.SureOptionPopwinController.gameObject.activeSelf && b.BanquetType.activeSelf && !b.BanquetDetail.activeSelf);
+                p.Do("call SureOptionPopwinController.OnConfirmClick", "wait 0.4");
+                Assert.False(p.GM.SureOptionPopwinController.gameObject.activeSelf);
             }
             p.Do("call BanquetMainController.onBanquetTypeClick 3", "wait 0.3");
             Assert.True(b.BanquetDetail.activeSelf && !b.BanquetType.activeSelf);
@@ -329,8 +326,7 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 16: the last one sold (confirm, no keypad: the pop-up closes, the row goes), and a weapon or armour given one at a
-    /// time (no keypad) → GiftCommand → "obtained" notice with the loyalty gain.</summary>
+    /// <summary>Job 16: the last one sold (confirm, no keypad: the pop-up closes, the row goes), and a weapon or armour given one at a time (no keypad) → GiftCommand → "obtained" notice with the loyalty gain.</summary>
     [Fact]
     public void WarehouseLastOneSoldOrGivenWithoutKeypad()
     {
