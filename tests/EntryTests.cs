@@ -231,7 +231,9 @@ public class EntryTests
             Assert.True(d.CharNameL.enabled && !d.CharNameR.enabled);
             Assert.Equal("测试者", d.CharNameL.text);
             Assert.False(d.BgDialog.enabled);
-            p.Do("wait 0.25", "click DialogPopWinController/ActionButton", "click DialogPopWinController/ActionButton");
+            p.Do("wait 0.25");
+            d.OnActionButtonClick();
+            d.OnActionButtonClick();
             Assert.Equal("那就先去看看委托板吧。", d.TextDialog.text);
             Assert.Equal(0, PlayerPrefs.GetInt("firstLogin", 0));
             p.Do("wait 0.25", "click DialogPopWinController/ActionButton");
