@@ -150,8 +150,10 @@ public static class GameScene
         BattleActorItem actor = battle.BattleActorItem;
         Hide(gm.HomeTopController, gm.HomeTopController.PopSettingController, develop.DevelopItem, develop.DevelopItem.NeedItem,
             mapSelect.MapDataItem, quest.QuestItem, warehouse.WarehouseItem, warehouse.WarehouseUsePop,
-            battle.RunSpeed.transform, actor.None, actor.Miss, actor.Recover, actor.Decover, actor.Crit, actor.BuffName,
+            battle.RunSpeed.transform, actor.None, actor.Miss, actor.Recover, actor.Decover, actor.Crit,
             detail.charDetailFKListController.CharCardEquipItem);
+        // The buff icon template stays active but clear: its copies are never shown, they fade in.
+        actor.BuffName.color = new Color(1, 1, 1, 0);
 
         // Parts that the code shows and hides as one hold the objects inside them.
         Into(home.HomeCharController.TextBg, home.HomeCharController.Text);

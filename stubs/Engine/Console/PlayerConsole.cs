@@ -380,7 +380,14 @@ namespace UnityEngine
             Vector3 start = from.transform.position;
             Input.SetPointer(true, start);
             Frame(output);
-            if (Send(from, "OnBeginDrag", Pointer(from, from)) == 0)
+            // A press on an object without drag handlers (a button in a scrolled list) is dragged by the list around it:
+            // no drag events, but the release still drops on M.
+            bool droppable = false;
+            for (Transform t = to.transform; t != null && !droppable; t = t.parent)
+            {
+                droppable = t.GetComponents<Component>().OfType<IDropHandler>().Any();
+            }
+            if (Send(from, "OnBeginDrag", Pointer(from, from)) == 0 && !droppable)
             {
                 Input.SetPointer(false, start);
                 throw new CommandError(from.name + " has no drag handlers");
