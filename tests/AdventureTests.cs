@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using LitJson;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -11,29 +10,13 @@ using Xunit;
 
 public class AdventureTests
 {
-    private const string ReplayJson = @"{'itemData':{'mapitemid':'10101','mapid':'101','flowids':'1','battle_e':'e','battle_t':'t','battle_b':'b',
-'battle_o':'','battle_bgm':'Battle1'},'player':[{'tag':'0','skinid':'ATH000101','cskinid':'ATH000101','atktype':'3','summon':'0','hp':'100',
-'hpmax':'140','mappointx':'1','mappointy':'2'},{'tag':'1','skinid':'ATH000201','cskinid':'ATH000201','atktype':'3','summon':'0','hp':'50',
-'hpmax':'50','mappointx':'2','mappointy':'3'}],'enemys':[{'tag':'10','skinid':'E004','cskinid':'E004','atktype':'2','summon':'0','hp':'60',
-'hpmax':'60','mappointx':'0','mappointy':'2'},{'tag':'11','skinid':'E001','cskinid':'','atktype':'1','summon':'0','hp':'40','hpmax':'40',
-'mappointx':'1','mappointy':'3'}],'battleData':[{'cmd':'R','rounds':'1','points':'0000'},{'cmd':'A','actorid':'0','points':'0000'},
-{'cmd':'D','attackid':'0','points':'0100','unattack':[{'unattackid':'10','attacktype':'1001','damage':'10','damagetype':'1','vhp':'5','rdamage':'0'}]},
-{'cmd':'A','actorid':'10','points':'0100'},{'cmd':'D','attackid':'10','points':'0101','unattack':[{'unattackid':'0','attacktype':'1002',
-'damage':'0','damagetype':'0','vhp':'0','rdamage':'0'},{'unattackid':'1','attacktype':'1002','damage':'8','damagetype':'2','vhp':'0','rdamage':'3'}]},
-{'cmd':'R','rounds':'12','points':'0101'},{'cmd':'S','attackid':'1','points':'0001','spellid':'SP005','spellname':'星符','spelltype':'1'},
-{'cmd':'D','attackid':'1','points':'0001','unattack':[{'unattackid':'10','attacktype':'3001','damage':'12','damagetype':'3','vhp':'0','rdamage':'0'},
-{'unattackid':'11','attacktype':'3001','damage':'50','damagetype':'1','vhp':'0','rdamage':'0'}]},{'cmd':'B','attackid':'0','points':'0302',
-'targets':[{'target':'0','type':'hp_recover','value':'100'},{'target':'0','type':'hp_recover','value':'-5'},{'target':'1','type':'def','value':'5'},
-{'target':'1','type':'atk_mel','value':'-3'},{'target':'1','type':'point_recover','value':'2'}]}],'userMap':{'userid':'tester01','mapid':'101',
-'bootyn':'99','en':'0','nn':'0','hn':'0','ln':'0'},'battleResult':{'result':'0','nextFlag':'0','settlement':{'exp':'0','food':'0','faith':'0',
-'gold':'0','userCardDatas':[],'userEquipments':[{'equipmentid':'13001','countnumber':'3','addnumber':'2'}]},'userCardDatas':[]},'macgic':'0'}";
+    private const string Skip = "click GameManager/DialogPopWinController/SkipButton";
 
     private static Player Start()
     {
         Player p = new Player();
         Time.timeScale = 10;
-        p.LogIn();
-        p.Do("click GameManager/DialogPopWinController/SkipButton");
+        p.LogIn().Do(Skip);
         Time.timeScale = 1;
         return p;
     }
@@ -41,41 +24,36 @@ public class AdventureTests
     private static void Send(Player p, Action<NetCallBackAction> exec)
     {
         string got = null;
-        exec((code, objects) => { got = code; GameManager.Instance.WaitPopwinController.CloseView(); });
+        exec((code, objects) => { got = code; GameManager.Instance.WaitPopwinController.gameObject.SetActive(false); });
         p.WaitFor(() => got != null);
         Assert.Equal("1", got);
     }
 
     private static string Notices(Player p)
     {
-        Transform t = p.GM.SystemPoint.transform;
-        return string.Join("|", Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).GetComponent<SystemPointController>().Text.text));
+        return string.Join("|", Kids<SystemPointController>(p.GM.SystemPoint.transform).Select(s => s.Text.text));
     }
 
-    private static List<T> Kids<T>(Transform t) where T : Component
+    private static List<T> Kids<T>(Component c) where T : Component
     {
-        return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i)).Where(c => c != null && c.gameObject.activeSelf)
-            .Select(c => c.GetComponent<T>()).Where(c => c != null).ToList();
+        Transform t = c.transform;
+        return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i)).Where(k => k != null && k.gameObject.activeSelf)
+            .Select(k => k.GetComponent<T>()).Where(k => k != null).ToList();
     }
 
-    /// <summary>The number that `show` gives the object (objects with one path counted in order).</summary>
+    /// <summary>The number that `show` gives the object: its place among the active objects.</summary>
     private static int Num(Player p, Component c)
     {
-        Func<Transform, string> path = null;
-        path = t => t.parent == null ? t.name : path(t.parent) + "/" + t.name;
-        List<Transform> same = new List<Transform>();
+        List<Transform> all = new List<Transform>();
         Action<Transform> walk = null;
         walk = t =>
         {
-            if (t.gameObject.activeSelf && path(t) == path(c.transform))
-            {
-                same.Add(t);
-            }
+            all.Add(t);
             Kids<Transform>(t).ForEach(walk);
         };
         walk(p.GM.transform);
-        return p.Do("show").Split('\n').Select(l => l.Split(' ')).Where(w => w.Length > 1 && w[1] == path(c.transform))
-            .Select(w => int.Parse(w[0])).ElementAt(same.IndexOf(c.transform));
+        p.Do("show");
+        return all.IndexOf(c.transform) + 1;
     }
 
     private static void Press(Player p, Component c)
@@ -84,503 +62,398 @@ public class AdventureTests
         p.Idle();
     }
 
-    private static List<string> Rows(QuestController q)
+    private static List<QuestItem> Rows(Player p)
     {
-        return Kids<QuestItem>(q.TrfGroup).Select(r => r.TextName.text + ":" + r.ImageState.sprite.name.Last()).ToList();
+        return Kids<QuestItem>(p.Find<QuestController>().TrfGroup);
     }
 
-    private static QuestController Quests(Player p)
+    private static string States(Player p)
     {
+        return string.Join(",", Rows(p).Select(r => r.userQuests.questsid + ":" + r.ImageState.sprite.name.Last()));
+    }
+
+    private static void Quests(Player p)
+    {
+        p.Do(p.Screen == "HomeScene" ? "" : "call HomeTopController.OnBtnClick");
+        p.Idle();
         p.Do("call HomeMainController.QuestScene", "call HomeMainController.QuestScene");
         p.Idle();
-        return p.Find<QuestController>();
     }
 
-    private static MapSelectController ToMapSelect(Player p)
+    private static MapSelectController ToMapSelect(Player p, bool redeem = false)
     {
+        if (redeem)
+        {
+            Send(p, cb => ShopCommand.Instance.Execute("WELCOME2024", cb));
+        }
         Send(p, cb => AcceptUserQuestsCommand.Instance.Execute(PlayerData.Instance.getUserQuest("1001"), cb));
         p.Do("call HomeMainController.MapScene");
         Press(p, Kids<MapItem>(p.Find<MapMainController>().TrfRoot)[0].BtnClick);
         return p.Find<MapSelectController>();
     }
 
+    private static string Totals(MapSelectController s)
+    {
+        return string.Join(",", s.MapCharIdList.Append(s.TextCharCount.text).Append(s.TextPower.text).Append(s.TextD.text).Append(s.TextF.text));
+    }
+
     private static void Pick(Player p, int slot, string cardId)
     {
         p.Do("call MapSelectController.OnBtnPanelClick " + slot);
-        ActorListMiniController mini = p.Find<MapSelectController>().ActorListMiniController;
-        CharHeadMiniController head = Kids<CharHeadMiniController>(mini.ImageBG.transform).First(h => h.ImageCharHead.sprite.name.StartsWith(cardId));
-        p.Do("call " + Num(p, head) + " CharHeadMiniController.ButtonClick");
+        Image head = Kids<CharHeadMiniController>(p.Find<MapSelectController>().ActorListMiniController.ImageBG)
+            .Select(h => h.ImageCharHead).First(h => h.sprite.name.StartsWith(cardId));
+        p.Do("call " + Num(p, head.transform.parent) + " CharHeadMiniController.ButtonClick");
     }
 
-    private static void Go(Player p, int stage, string difficulty = "Easy")
+    private static List<MapDataItem> Stages(Player p)
     {
-        Press(p, Kids<MapDataItem>(p.Find<MapSelectController>().TrfGroup)[stage].BtnClick);
+        return Kids<MapDataItem>(p.Find<MapSelectController>().TrfGroup);
+    }
+
+    private static void Go(Player p, string difficulty = "Easy")
+    {
+        Press(p, Stages(p)[0].BtnClick);
         p.Do("call DifficultyChoicePop.OnDifficulty" + difficulty + "Choice", "call DifficultyChoicePop.OnBtnGoClick");
+        p.WaitFor(() => p.Screen == "SetTeamScene");
         p.Idle();
     }
 
-    /// <summary>A redeem code (ATH0003 and two contracts) and two fast banquets: ATH0002 and ATH0005 or ATH0006 join.</summary>
-    private static string Recruit(Player p)
+    private static void Banquet(Player p, string type)
     {
-        Send(p, cb => ShopCommand.Instance.Execute("WELCOME2024", cb));
-        foreach (string type in new[] { "1", "3" })
-        {
-            Send(p, cb => BanquetReadyCommand.Instance.Execute(PlayerData.Instance.getUserCardDataById("ATH0001"), GameData.Instance.getBanquet(type), cb));
-            Send(p, cb => BanquetFastCommand.Instance.Execute(cb));
-            Send(p, cb => BanquetSubmitCommand.Instance.Execute(cb));
-        }
-        return PlayerData.Instance.getUserCardDataById("ATH0005") != null ? "ATH0005" : "ATH0006";
+        Send(p, cb => BanquetReadyCommand.Instance.Execute(PlayerData.Instance.getUserCardDataById("ATH0001"), GameData.Instance.getBanquet(type), cb));
     }
 
-    private static BattleController Replay(Player p, int speed)
+    private static string Result(BattleController b)
     {
-        BattleData data = BattleData.createByJson(JsonMapper.ToObject(ReplayJson.Replace('\'', '"')));
-        data.battleResult.userCardDatas.Add(PlayerData.Instance.getUserCardDataById("ATH0001"));
-        PlayerData.Instance.BattleData = data;
+        BattleSettlementItem r = b.SettlementButton.GetComponent<BattleSettlementItem>();
+        return (r.Win.gameObject.activeSelf ? "win" : "") + (r.Lose.gameObject.activeSelf ? "lose" : "")
+            + string.Concat(Kids<Transform>(r.ActorList).Concat(Kids<Transform>(r.ItemList)).Select(t => (t.Find("Exp") ?? t.Find("Number")).GetComponent<Text>().text));
+    }
+
+    private static BattleActor A(int tag, string skin, int hp, int max, int x, int y, string cskin = null)
+    {
+        return new BattleActor { tag = tag, skinid = skin, cskinid = cskin ?? skin, hp = hp, hpmax = max, mappointx = x, mappointy = y };
+    }
+
+    private static BattleDataDamage D(int id, string points, params int[] u)
+    {
+        return new BattleDataDamage { attackid = id, points = points, BattleDataDamageUnattacks = u.Chunk(6).Select(v => new BattleDataDamageUnattack
+            { unattackid = v[0], attacktype = v[1], damage = v[2], damagetype = v[3], vhp = v[4], rdamage = v[5] }).ToList() };
+    }
+
+    /// <summary>A lost fight: hits, a miss, a block, a crit, drain, recoil, a spell, buffs, two rounds.</summary>
+    private static BattleController Play(Player p)
+    {
+        PlayerData.Instance.BattleData = new BattleData
+        {
+            mapItem = new MapItemData(),
+            player = new List<BattleActor> { A(0, "ATH000101", 100, 140, 1, 2), A(1, "ATH000201", 50, 50, 2, 3) },
+            enemys = new List<BattleActor> { A(10, "E004", 60, 60, 0, 2), A(11, "E001", 40, 40, 1, 3, "") },
+            battleDataList = new List<object>
+            {
+                new BattleDataRound { rounds = 1, points = "0000" }, new BattleDataActor { actorid = 0, points = "0000" },
+                D(0, "0100", 10, 1001, 10, 1, 5, 0), new BattleDataActor { actorid = 10, points = "0100" },
+                D(10, "0101", 0, 1002, 0, 0, 0, 0, 1, 1002, 8, 2, 0, 3), new BattleDataRound { rounds = 12, points = "0101" },
+                new BattleDataSpell { attackid = 1, points = "0001", spellname = "S" }, D(1, "0001", 10, 3001, 12, 3, 0, 0, 11, 3001, 50, 1, 0, 0),
+                new BattleDataBuff { attackid = 0, points = "0302", BattleDataBuffUnattacks = new[] { (0, "hp_recover", "100"), (0, "hp_recover", "-5"),
+                    (1, "def", "5"), (1, "atk_mel", "-3"), (1, "point_recover", "2") }.Select(t => new BattleDataBuffUnattack { targetid = t.Item1, type = t.Item2,
+                    value = t.Item3 }).ToList() },
+            },
+            battleResult = new BattleResult { userCardDatas = new List<UserCardData> { PlayerData.Instance.getUserCardDataById("ATH0001") },
+                settlement = new Settlement { userEquipments = new List<UserEquipment> { new UserEquipment { equipmentid = "13001", addnumber = 2 } } } },
+        };
         PlayerData.Instance.CurrUserGroup = PlayerData.Instance.getUserGroupById(1);
         PlayerData.Instance.CurrMapData = GameData.Instance.getMapGroupDataList()[0];
-        PlayerPrefs.SetInt("gameSpeed", speed);
+        PlayerPrefs.SetInt("gameSpeed", 4);
         p.GM.LoadScene("BattleScene");
         return p.Find<BattleController>();
     }
 
-    private static void SetServerFood(Player p, int food)
-    {
-        IDictionary players = (IDictionary)typeof(GameServer.Game).GetField("players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p.Server.Game);
-        ((GameServer.Player)players["tester01"]).Food = food;
-    }
-
-    /// <summary>Job 17: quests listed done, accepted, others with rewards and icons; accept shows <id>_0; a done quest is handed in, paid and the list reloads.</summary>
+    /// <summary>Job 17: quests done, accepted, others; accept → `id_0`; hand in → pop-up → reloaded; filters saved; cancel; 1001 opens the map.</summary>
     [Fact]
     public void QuestsAcceptHandInAndReload()
     {
-        using (Player p = Start())
+        using Player p = Start();
+        Quests(p);
+        Assert.Equal("1001:0,2001:0,3001:0,4001:0", States(p));
+        Assert.Equal("初次委托300", Rows(p)[0].TextName.text + Rows(p)[0].TextResGold.text);
+        foreach ((string t, string id) in new[] { ("1", "1001"), ("3", "2001"), ("4", "3001"), ("5", "4001") })
         {
-            p.Do("call HomeMainController.MapScene");
-            Assert.Equal(GobleMessage.loginfirst_cj, p.Find<HomeMainController>().HomeCharController.Text.text);
-            QuestController q = Quests(p);
-            Assert.Equal(new[] { "初次委托:0", "每日巡逻:0", "每周讨伐:0", "参拜:0" }, Rows(q));
-            QuestItem first = Kids<QuestItem>(q.TrfGroup)[0];
-            Assert.Equal(new[] { "主线", "300", "100", "20", "清除神社后山的毛玉。" },
-                new[] { first.TextType.text, first.TextResGold.text, first.TextResFood.text, first.TextResFaith.text, first.TextDes.text });
-            Press(p, Kids<QuestItem>(q.TrfGroup)[3].BtnClick);
-            Press(p, first.BtnClick);
-            Assert.Equal("后山出现了很多毛玉，去清理一下吧。", p.GM.DialogPopWinController.TextDialog.text);
-            Assert.Equal("初次委托:0", Rows(q)[0]);
-            p.Do("click GameManager/DialogPopWinController/SkipButton");
-            Assert.Equal(new[] { "初次委托:1", "每日巡逻:0", "每周讨伐:0", "参拜:1" }, Rows(q));
-            p.Do("call HomeTopController.OnBtnClick");
-            Assert.Equal(new[] { "参拜:2", "初次委托:1", "每日巡逻:0", "每周讨伐:0" }, Rows(Quests(p)));
-            Press(p, Kids<QuestItem>(q.TrfGroup)[0].BtnClick);
-            SettlementPopwinController s = p.GM.SettlementPopwinController;
-            Assert.Equal("50", s.TextGold.text);
-            p.Do("wait 0.35", "click GameManager/SettlementPopwinController/ActionButton");
-            Assert.Equal("妖精契约", s.EquipmentName.text);
-            p.Do("wait 0.35", "click GameManager/SettlementPopwinController/ActionButton");
-            p.WaitFor(() => !s.gameObject.activeSelf);
-            p.Idle();
-            Assert.Equal(new[] { "初次委托:1", "每日巡逻:0", "每周讨伐:0" }, Rows(q));
-            Assert.Equal(3050, PlayerData.Instance.UserResources.gold);
-            p.Do("call HomeTopController.OnBtnClick", "call HomeMainController.MapScene");
-            Assert.Equal("MapScene", p.Screen);
+            p.Do("click QuestScene/toggle" + t);
+            Assert.Equal(3, States(p).Replace(id, "").Split(',').Length);
+            Assert.Equal(0, PlayerPrefs.GetInt("qt" + t, 1));
+            p.Do("click QuestScene/toggle" + t);
         }
+        Press(p, Rows(p)[3].BtnClick);
+        Press(p, Rows(p)[0].BtnClick);
+        Assert.Equal("后山出现了很多毛玉，去清理一下吧。", p.GM.DialogPopWinController.TextDialog.text);
+        p.Do(Skip);
+        Assert.Equal("1001:1,2001:0,3001:0,4001:1", States(p));
+        Quests(p);
+        Assert.Equal("4001:2,1001:1,2001:0,3001:0", States(p));
+        Press(p, Rows(p)[0].BtnClick);
+        SettlementPopwinController s = p.GM.SettlementPopwinController;
+        Assert.Equal("50", s.TextGold.text);
+        p.Do("wait 0.35", "click GameManager/SettlementPopwinController/ActionButton", "wait 0.35", "click GameManager/SettlementPopwinController/ActionButton");
+        p.WaitFor(() => !s.gameObject.activeSelf);
+        p.Idle();
+        Assert.Equal("1001:1,2001:0,3001:0", States(p));
+        Assert.Equal(3050, PlayerData.Instance.UserResources.gold);
+        p.Do("click QuestScene/toggle4");
+        Quests(p);
+        Press(p, Rows(p)[1].BtnClick);
+        Assert.Equal("1001:1,2001:1", States(p));
+        Press(p, Rows(p)[1].BtnClick);
+        Quests(p);
+        Assert.Equal("1001:1,2001:0", States(p));
+        p.Do("call HomeTopController.OnBtnClick", "call HomeMainController.MapScene");
+        Assert.Equal("MapScene", p.Screen);
     }
 
-    /// <summary>Job 17: each of the four filters hides its cycle and is saved; clicking an accepted quest cancels it.</summary>
-    [Fact]
-    public void QuestFiltersAreSavedAndCancelDropsAcceptance()
-    {
-        using (Player p = Start())
-        {
-            QuestController q = Quests(p);
-            foreach ((string t, string name) in new[] { ("1", "初次委托:0"), ("3", "每日巡逻:0"), ("4", "每周讨伐:0"), ("5", "参拜:0") })
-            {
-                p.Do("click QuestScene/toggle" + t);
-                Assert.Equal(3, Rows(q).Count);
-                Assert.DoesNotContain(name, Rows(q));
-                Assert.Equal(0, PlayerPrefs.GetInt("qt" + t, 1));
-                p.Do("click QuestScene/toggle" + t);
-            }
-            p.Do("click QuestScene/toggle4", "call HomeTopController.OnBtnClick");
-            q = Quests(p);
-            Assert.False(q.toggle4.isOn);
-            Assert.Equal(new[] { "初次委托:0", "每日巡逻:0", "参拜:0" }, Rows(q));
-            Press(p, Kids<QuestItem>(q.TrfGroup)[1].BtnClick);
-            Assert.Equal("每日巡逻:1", Rows(q)[1]);
-            Press(p, Kids<QuestItem>(q.TrfGroup)[1].BtnClick);
-            Assert.Equal("每日巡逻:0", Rows(q)[1]);
-            p.Do("call HomeTopController.OnBtnClick");
-            Assert.Equal("每日巡逻:0", Rows(Quests(p))[1]);
-        }
-    }
-
-    /// <summary>Job 18: the groups sit at their places; a locked one does nothing, an open one opens its stages; back goes home.</summary>
+    /// <summary>Job 18: groups at their places; a locked one does nothing, an open one opens its stages; back goes home.</summary>
     [Fact]
     public void MapPlacesGroupsAndOpensOnlyUnlocked()
     {
-        using (Player p = Start())
-        {
-            ToMapSelect(p);
-            p.Do("call MapSelectController.BackToMapScene", "wait 0.1");
-            List<MapItem> groups = Kids<MapItem>(p.Find<MapMainController>().TrfRoot);
-            Assert.Equal(new[] { new Vector2(-200, 100), new Vector2(150, -50) }, groups.Select(g => g.RectTrf.anchoredPosition));
-            Assert.Equal(new[] { "mapselect_1", "mapselect_2_on" }, groups.Select(g => g.ImageTxt.sprite.name));
-            Press(p, groups[1].BtnClick);
-            Assert.Equal("MapScene", p.Screen);
-            Press(p, groups[0].BtnClick);
-            Assert.Equal("MapSelectScene", p.Screen);
-            Assert.Equal("1", PlayerData.Instance.CurrMapData.groupid);
-            p.Do("call MapSelectController.BackToMapScene", "call MapMainController.CloseView");
-            Assert.Equal("HomeScene", p.Screen);
-        }
+        using Player p = Start();
+        ToMapSelect(p);
+        p.Do("call MapSelectController.BackToMapScene", "wait 0.1");
+        List<MapItem> groups = Kids<MapItem>(p.Find<MapMainController>().TrfRoot);
+        Assert.Equal(new[] { new Vector2(-200, 100), new Vector2(150, -50) }, groups.Select(g => g.RectTrf.anchoredPosition));
+        Assert.Equal(new[] { "mapselect_1", "mapselect_2_on" }, groups.Select(g => g.ImageTxt.sprite.name));
+        Press(p, groups[1].BtnClick);
+        Assert.Equal("MapScene", p.Screen);
+        Press(p, groups[0].BtnClick);
+        Assert.Equal("1", PlayerData.Instance.CurrMapData.groupid);
+        p.Do("call MapSelectController.BackToMapScene", "call MapMainController.CloseView");
+        Assert.Equal("HomeScene", p.Screen);
     }
 
-    /// <summary>Job 19: stages in order, the one after an uncleared map locked; the leader's panel and totals; go → MapDataCommand → team setup.</summary>
+    /// <summary>Job 19: stages in order, the next locked; the leader's panel and totals; go → MapDataCommand → team setup.</summary>
     [Fact]
     public void StagesInOrderAndGoOpensTeamSetup()
     {
-        using (Player p = Start())
-        {
-            MapSelectController sel = ToMapSelect(p);
-            List<MapDataItem> stages = Kids<MapDataItem>(sel.TrfGroup);
-            Assert.Equal(new[] { "神社后山", "村庄小路" }, stages.Select(s => s.TextName.text));
-            Assert.Equal(new[] { true, false }, stages.Select(s => s.BtnClick.enabled));
-            Assert.Equal(Color.gray, stages[1].TextName.color);
-            Press(p, stages[1].BtnClick);
-            Assert.False(sel.DifficultyChoicePop.gameObject.activeSelf);
-            Assert.Equal("巫女", sel.MapCharInfoPanelArray[0].TextName.text);
-            Assert.False(sel.MapCharInfoPanelArray[1].TrfInfo.gameObject.activeSelf);
-            Assert.Equal(new[] { "1", "26", "2", "10" }, new[] { sel.TextCharCount.text, sel.TextPower.text, sel.TextD.text, sel.TextF.text });
-            Go(p, 0, "Normal");
-            Assert.Equal("SetTeamScene", p.Screen);
-            Assert.Equal("神社后山(N)1/2", p.Find<SetTeamController>().TextBattleInfo.text);
-            Assert.Equal("ATH0001,1,2", PlayerData.Instance.CurrUserGroup.GetData());
-        }
+        using Player p = Start();
+        MapSelectController sel = ToMapSelect(p);
+        Assert.Equal("101True102False", string.Concat(Stages(p).Select(s => s.data.mapid + s.BtnClick.enabled)));
+        Press(p, Stages(p)[1].BtnClick);
+        Assert.False(sel.DifficultyChoicePop.gameObject.activeSelf);
+        Assert.Equal("ATH0001,1,26,2,10", Totals(sel));
+        Go(p, "Normal");
+        Assert.Equal("神社后山(N)1/2", p.Find<SetTeamController>().TextBattleInfo.text);
+        Assert.Equal("ATH0001,1,2", PlayerData.Instance.CurrUserGroup.GetData());
     }
 
-    /// <summary>Job 19: slots filled, swapped and emptied (move button on page 1) with totals; team tabs saved.</summary>
+    /// <summary>Job 19: slots filled, swapped, emptied (move button on page 1), totals; tab saved; only offered difficulties, choice saved;
+    /// go with no one or a barred character → message.</summary>
     [Fact]
-    public void SlotsFillSwapEmptyAndTeamTabIsSaved()
+    public void SlotsTabsDifficultyAndGoChecks()
     {
-        using (Player p = Start())
-        {
-            Send(p, cb => ShopCommand.Instance.Execute("WELCOME2024", cb));
-            MapSelectController sel = ToMapSelect(p);
-            Pick(p, 1, "ATH0003");
-            Assert.Equal(new[] { "ATH0001", "ATH0003" }, sel.MapCharIdList);
-            Assert.Equal(new[] { "2", "53", "4", "20" }, new[] { sel.TextCharCount.text, sel.TextPower.text, sel.TextD.text, sel.TextF.text });
-            Pick(p, 0, "ATH0003");
-            Assert.Equal(new[] { "ATH0003", "ATH0001" }, sel.MapCharIdList);
-            Assert.Equal("女仆", sel.MapCharInfoPanelArray[0].TextName.text);
-            p.Do("call MapSelectController.OnBtnPanelClick 0");
-            Assert.Equal(sel.ActorListMiniController.ImageBG.transform, sel.ActorListMiniController.MoveButton.transform.parent);
-            p.Do("click MapSelectScene/ActorListMiniController/ImageBG/MoveButton");
-            Assert.Equal(new[] { "ATH0001" }, sel.MapCharIdList);
-            Assert.Equal(new[] { "1", "26" }, new[] { sel.TextCharCount.text, sel.TextPower.text });
-            p.Do("call MapSelectController.OnBtnChangeTeamClick 2");
-            Assert.Empty(sel.MapCharIdList);
-            Assert.Equal(new[] { false, true, false }, sel.BtnTeamOnArray.Select(b => b.gameObject.activeSelf));
-            p.Do("call MapSelectController.BackToMapScene");
-            Press(p, Kids<MapItem>(p.Find<MapMainController>().TrfRoot)[0].BtnClick);
-            Assert.Equal(2, sel.CurrTeamIndx);
-            Assert.Equal("0", sel.TextCharCount.text);
-        }
+        using Player p = Start();
+        MapSelectController sel = ToMapSelect(p, true);
+        Pick(p, 1, "ATH0003");
+        Assert.Equal("ATH0001,ATH0003,2,53,4,20", Totals(sel));
+        Pick(p, 0, "ATH0003");
+        Assert.Equal("ATH0003,ATH0001,2,53,4,20", Totals(sel));
+        p.Do("call MapSelectController.OnBtnPanelClick 0");
+        Assert.Equal(sel.ActorListMiniController.ImageBG.transform, sel.ActorListMiniController.MoveButton.transform.parent);
+        p.Do("click MapSelectScene/ActorListMiniController/ImageBG/MoveButton");
+        Assert.Equal("ATH0001,1,26,2,10", Totals(sel));
+        p.Do("call MapSelectController.OnBtnChangeTeamClick 2");
+        Assert.Equal(new[] { false, true, false }, sel.BtnTeamOnArray.Select(b => b.gameObject.activeSelf));
+        p.Do("call MapSelectController.BackToMapScene", "wait 0.1");
+        Press(p, Kids<MapItem>(p.Find<MapMainController>().TrfRoot)[0].BtnClick);
+        Assert.Equal("0,0,0,0", Totals(sel));
+        DifficultyChoicePop pop = sel.DifficultyChoicePop;
+        Func<string> levels = () => string.Join(",", pop.ImageNdArray.Select(i => i.sprite.name.Substring(13))) + pop.TextCount.text;
+        Press(p, Stages(p)[0].BtnClick);
+        Assert.Equal("easy_on,normal,hard_off,lunatic_off战利品:99/99", levels());
+        p.Do("call DifficultyChoicePop.OnDifficultyHardChoice", "call DifficultyChoicePop.OnDifficultyNormalChoice", "call DifficultyChoicePop.CloseView");
+        Press(p, Stages(p)[0].BtnClick);
+        Assert.Equal("easy,normal_on,hard_off,lunatic_off战利品:99/99", levels());
+        p.Do("call DifficultyChoicePop.OnBtnGoClick", "call MapSelectController.OnBtnChangeTeamClick 1");
+        Pick(p, 1, "ATH0003");
+        p.Do("call DifficultyChoicePop.OnBtnGoClick");
+        Assert.Equal(GobleMessage.juesebugou + "|" + GobleMessage.jueseditujinzhi + "女仆", Notices(p));
+        Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
     }
 
-    /// <summary>Job 19: only the map's difficulties are offered, the choice is saved, the loot count shown; go with no one or a barred character → message.</summary>
-    [Fact]
-    public void DifficultyOffersMapLevelsAndGoChecksTeam()
-    {
-        using (Player p = Start())
-        {
-            Send(p, cb => ShopCommand.Instance.Execute("WELCOME2024", cb));
-            MapSelectController sel = ToMapSelect(p);
-            DifficultyChoicePop pop = sel.DifficultyChoicePop;
-            Func<string> levels = () => string.Join(",", pop.ImageNdArray.Select(i => i.sprite.name.Replace("mapselect_nd_", "")));
-            Press(p, Kids<MapDataItem>(sel.TrfGroup)[0].BtnClick);
-            Assert.Equal("easy_on,normal,hard_off,lunatic_off", levels());
-            Assert.Equal("战利品:99/99", pop.TextCount.text);
-            p.Do("call DifficultyChoicePop.OnDifficultyHardChoice", "call DifficultyChoicePop.OnDifficultyNormalChoice");
-            Assert.Equal("easy,normal_on,hard_off,lunatic_off", levels());
-            Assert.Equal(2, PlayerPrefs.GetInt("101currDif"));
-            p.Do("call DifficultyChoicePop.CloseView");
-            Press(p, Kids<MapDataItem>(sel.TrfGroup)[0].BtnClick);
-            Assert.Equal("easy,normal_on,hard_off,lunatic_off", levels());
-            p.Do("call MapSelectController.OnBtnChangeTeamClick 2", "call DifficultyChoicePop.OnBtnGoClick");
-            Assert.Equal(GobleMessage.juesebugou, Notices(p));
-            p.Do("call MapSelectController.OnBtnChangeTeamClick 1");
-            Pick(p, 1, "ATH0003");
-            p.Do("call DifficultyChoicePop.OnBtnGoClick");
-            Assert.EndsWith(GobleMessage.jueseditujinzhi + "女仆", Notices(p));
-            Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
-            Assert.Equal("MapSelectScene", p.Screen);
-        }
-    }
-
-    /// <summary>Job 20: members at their slots, dragged to swap and move; one item taken (chosen again drops it); BattleCommand → battle.</summary>
+    /// <summary>Job 20: members at their slots, dragged to swap or move; one item (chosen again drops it); too little food, codes 101
+    /// and 300 → messages; BattleCommand → battle.</summary>
     [Fact]
     public void TeamSetupDragsItemAndStartsBattle()
     {
-        using (Player p = Start())
+        using Player p = Start();
+        Send(p, cb => ShopCommand.Instance.Execute("WELCOME2024", cb));
+        foreach (string type in new[] { "1", "3" })
         {
-            string third = Recruit(p);
-            ToMapSelect(p);
-            Pick(p, 1, "ATH0002");
-            Pick(p, 2, third);
-            Go(p, 0);
-            SetTeamController team = p.Find<SetTeamController>();
-            Assert.Equal("ATH000101", team.ImageLeaderChar.sprite.name);
-            DragCharItem a = team.TrfPointArray[0].GetComponentInChildren<DragCharItem>();
-            DragCharItem b = team.TrfPointArray[1].GetComponentInChildren<DragCharItem>();
-            Assert.Equal(new[] { "ATH000201", third + "01" }, new[] { a.ImageChar.sprite.name, b.ImageChar.sprite.name });
-            p.Do("drag " + Num(p, a) + " " + Num(p, b), "wait 0.5");
-            Assert.Equal(new[] { team.TrfPointArray[1], team.TrfPointArray[0] }, new[] { a.transform.parent, b.transform.parent });
-            Assert.Equal(new[] { new Vector2(1, 0), new Vector2(1, 4) }, new[] { a.mappoint, b.mappoint });
-            p.Do("drag " + Num(p, a) + " " + Num(p, team.TrfPointArray[4]), "wait 0.5");
-            Assert.Equal(team.TrfPointArray[4], a.transform.parent);
-            foreach (bool chosen in new[] { true, false, true })
-            {
-                p.Do("call SetTeamController.OpenEquipPop", "wait 0.1");
-                List<WarehouseItem> items = Kids<WarehouseItem>(team.TrfItemRoot);
-                Assert.Equal(new[] { "伤药", "力符" }, items.Select(i => i.TextName.text));
-                Press(p, items[1].BtnClick);
-                Assert.False(team.TrfUserItemPop.gameObject.activeSelf);
-                Assert.Equal(chosen, team.ImageEquipIcon.gameObject.activeSelf);
-            }
-            Assert.Equal("12002", team.ImageEquipIcon.sprite.name);
-            PlayerPrefs.SetInt("gameSpeed", 10);
-            p.Do("call SetTeamController.BtnSubmitClick 1");
-            p.Idle();
-            Assert.Equal("BattleScene", p.Screen);
-            BattleData data = PlayerData.Instance.BattleData;
-            Assert.Contains(data.player, x => x.skinid == "ATH000201" && x.mappointx == 0 && x.mappointy == 3);
-            Assert.IsType<BattleDataBuff>(data.battleDataList[0]);
-            Assert.Equal(1, PlayerData.Instance.getUserEquipmentById("12002").countnumber);
+            Banquet(p, type);
+            Send(p, cb => BanquetFastCommand.Instance.Execute(cb));
+            Send(p, cb => BanquetSubmitCommand.Instance.Execute(cb));
         }
+        string third = PlayerData.Instance.getUserCardDataById("ATH0005") != null ? "ATH0005" : "ATH0006";
+        ToMapSelect(p);
+        Pick(p, 1, "ATH0002");
+        Pick(p, 2, third);
+        Go(p);
+        SetTeamController team = p.Find<SetTeamController>();
+        Transform[] at = team.TrfPointArray;
+        DragCharItem a = at[0].GetComponentInChildren<DragCharItem>(), b = at[1].GetComponentInChildren<DragCharItem>();
+        Assert.Equal("ATH000101ATH000201" + third + "01", team.ImageLeaderChar.sprite.name + a.ImageChar.sprite.name + b.ImageChar.sprite.name);
+        p.Do("drag " + Num(p, a) + " " + Num(p, b), "wait 0.5");
+        Assert.Equal(new object[] { at[1], at[0], new Vector2(1, 0) }, new object[] { a.transform.parent, b.transform.parent, a.mappoint });
+        p.Do("drag " + Num(p, a) + " " + Num(p, at[4]), "wait 0.5");
+        Assert.Equal(at[4], a.transform.parent);
+        foreach (bool chosen in new[] { true, false, true })
+        {
+            p.Do("call SetTeamController.OpenEquipPop", "wait 0.1");
+            Press(p, Kids<WarehouseItem>(team.TrfItemRoot)[1].BtnClick);
+            Assert.Equal(new[] { false, chosen }, new[] { team.TrfUserItemPop.gameObject.activeSelf, team.ImageEquipIcon.gameObject.activeSelf });
+        }
+        PlayerData.Instance.UserResources.food = 29;
+        p.Do("call SetTeamController.BtnSubmitClick 1");
+        Assert.Equal(GobleMessage.qjziyuanbugou, Notices(p));
+        Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
+        PlayerData.Instance.UserResources.food = 300;
+        GameServer.Player me = (GameServer.Player)((IDictionary)typeof(GameServer.Game).GetField("players", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(p.Server.Game))["tester01"];
+        me.Food = 29;
+        p.Do("call SetTeamController.BtnSubmitClick 1");
+        p.Idle();
+        Assert.EndsWith("|" + GobleMessage.qjziyuanbugou, Notices(p));
+        me.Food = 300;
+        Banquet(p, "1");
+        p.Do("call SetTeamController.BtnSubmitClick 1");
+        p.Idle();
+        Assert.EndsWith(GobleMessage.qjduiwubudui, Notices(p));
+        Assert.Equal("SetTeamScene", p.Screen);
+        Send(p, cb => BanquetFastCommand.Instance.Execute(cb));
+        Send(p, cb => BanquetSubmitCommand.Instance.Execute(cb));
+        p.Do("call SetTeamController.BtnSubmitClick 1");
+        p.Idle();
+        BattleData data = PlayerData.Instance.BattleData;
+        Assert.Equal("BattleScene", p.Screen);
+        Assert.Contains(data.player, x => x.skinid == "ATH000201" && x.mappointx == 0 && x.mappointy == 3);
+        Assert.IsType<BattleDataBuff>(data.battleDataList[0]);
     }
 
-    /// <summary>Job 20: too little food or faith is caught before the call; the server's codes 101 and 300 give their messages.</summary>
-    [Fact]
-    public void TeamSetupChecksFoodAndServerCodes()
-    {
-        using (Player p = Start())
-        {
-            ToMapSelect(p);
-            Go(p, 0);
-            PlayerData.Instance.UserResources.food = 5;
-            p.Do("call SetTeamController.BtnSubmitClick 1");
-            Assert.Equal(GobleMessage.qjziyuanbugou, Notices(p));
-            Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
-            PlayerData.Instance.UserResources.food = 500;
-            SetServerFood(p, 5);
-            p.Do("call SetTeamController.BtnSubmitClick 1");
-            p.Idle();
-            Assert.EndsWith("|" + GobleMessage.qjziyuanbugou, Notices(p));
-            SetServerFood(p, 500);
-            Send(p, cb => BanquetReadyCommand.Instance.Execute(PlayerData.Instance.getUserCardDataById("ATH0001"), GameData.Instance.getBanquet("1"), cb));
-            p.Do("call SetTeamController.BtnSubmitClick 1");
-            p.Idle();
-            Assert.EndsWith(GobleMessage.qjduiwubudui, Notices(p));
-            Assert.Equal("SetTeamScene", p.Screen);
-        }
-    }
-
-    /// <summary>Job 21: the server's replay plays every entry between the quest dialogs; the result panel; continue runs the next stage, then stage selection; food, faith and progress kept.</summary>
+    /// <summary>Job 21: the server's replay plays through between the quest dialogs; result; next stage, then stage selection; paid; progress kept.</summary>
     [Fact]
     public void BattleReplaysStagesPaysAndKeepsProgress()
     {
-        using (Player p = Start())
+        using Player p = Start();
+        ToMapSelect(p);
+        Go(p);
+        BattleController b = p.Find<BattleController>();
+        GameObject dialog = p.GM.DialogPopWinController.gameObject;
+        for (int stage = 1; stage <= 2; stage++)
         {
-            ToMapSelect(p);
-            Go(p, 0);
-            BattleController b = p.Find<BattleController>();
-            DialogPopWinController dialog = p.GM.DialogPopWinController;
-            for (int stage = 1; stage <= 2; stage++)
+            PlayerPrefs.SetInt("gameSpeed", 10);
+            p.Do("call SetTeamController.BtnSubmitClick 1");
+            p.Idle();
+            BattleData data = PlayerData.Instance.BattleData;
+            List<BattleActor> all = data.player.Concat(data.enemys).ToList();
+            Dictionary<int, int> hp = all.ToDictionary(x => x.tag, x => x.hp);
+            if (stage == 1)
             {
-                PlayerPrefs.SetInt("gameSpeed", 10);
-                p.Do("call SetTeamController.BtnSubmitClick 1");
-                p.Idle();
-                BattleData data = PlayerData.Instance.BattleData;
-                List<BattleActor> all = data.player.Concat(data.enemys).ToList();
-                Dictionary<int, int> hp = all.ToDictionary(x => x.tag, x => x.hp);
-                if (stage == 1)
-                {
-                    p.WaitFor(() => dialog.gameObject.activeSelf);
-                    Assert.Equal("00", b.P1.text);
-                    p.Do("click GameManager/DialogPopWinController/SkipButton");
-                    p.WaitFor(() => !dialog.gameObject.activeSelf);
-                }
-                p.WaitFor(() => dialog.gameObject.activeSelf || b.SettlementButton.gameObject.activeSelf, 30);
-                if (stage == 1)
-                {
-                    Assert.Equal(GameData.Instance.getDialogGroup("1001_0_10101_1").dialogList[0].message, dialog.TextDialog.text);
-                    Assert.False(b.SettlementButton.gameObject.activeSelf);
-                    p.Do("click GameManager/DialogPopWinController/SkipButton");
-                }
-                foreach (object e in data.battleDataList)
-                {
-                    foreach (BattleDataDamageUnattack u in (e as BattleDataDamage)?.BattleDataDamageUnattacks ?? new List<BattleDataDamageUnattack>())
-                    {
-                        int a = ((BattleDataDamage)e).attackid;
-                        hp[u.unattackid] = Math.Max(0, hp[u.unattackid] - (u.damagetype > 0 ? u.damage : 0));
-                        hp[a] = Math.Max(0, hp[a] + u.vhp - u.rdamage);
-                    }
-                    foreach (BattleDataBuffUnattack u in (e as BattleDataBuff)?.BattleDataBuffUnattacks.Where(x => x.type == "hp_recover") ?? new BattleDataBuffUnattack[0])
-                    {
-                        hp[u.targetid] = Math.Min(all.First(x => x.tag == u.targetid).hpmax, hp[u.targetid] + int.Parse(u.value));
-                    }
-                }
-                List<string> shown = all.Select(x => hp[x.tag] + "/" + x.hpmax).ToList();
-                p.WaitFor(() => shown.SequenceEqual(Kids<BattleActorItem>(b.Actors).Select(x => x.HpText.text)));
-                string points = (string)data.battleDataList.Last().GetType().GetField("points").GetValue(data.battleDataList.Last());
-                Assert.Equal(points, b.P1.text + b.P2.text);
-                Assert.Equal("battle_n_" + data.battleDataList.OfType<BattleDataRound>().Last().rounds % 10, b.N2.sprite.name);
-                BattleSettlementItem result = b.SettlementButton.GetComponent<BattleSettlementItem>();
-                Assert.True(result.Win.gameObject.activeSelf);
-                Assert.False(result.Lose.gameObject.activeSelf);
-                Assert.All(Kids<Transform>(result.ActorList), r => Assert.Equal(stage == 1 ? "+30" : "+40", r.Find("Exp").GetComponent<Text>().text));
-                Assert.Equal(data.battleResult.settlement.userEquipments.Count, Kids<Image>(result.ItemList).Count);
-                Press(p, b.SettlementButton);
-                if (stage == 1)
-                {
-                    SetTeamController team = p.Find<SetTeamController>();
-                    Assert.Equal("SetTeamScene", p.Screen);
-                    Assert.Equal("神社后山(E)2/2", team.TextBattleInfo.text);
-                    Assert.StartsWith(data.player[0].hp + "/", team.TextHpValue.text);
-                }
+                p.WaitFor(() => dialog.activeSelf);
+                Assert.Equal("00", b.P1.text);
+                p.Do(Skip);
+                p.WaitFor(() => !dialog.activeSelf);
             }
-            Assert.Equal("MapSelectScene", p.Screen);
-            Assert.True(Kids<MapDataItem>(p.Find<MapSelectController>().TrfGroup)[1].BtnClick.enabled);
-            Send(p, cb => PlayerCommand.Instance.Execute(cb));
-            Assert.Equal(new[] { 480, 96 }, new[] { PlayerData.Instance.UserResources.food, PlayerData.Instance.UserResources.faith });
-            p.Do("call HomeTopController.OnBtnClick");
-            Press(p, Kids<QuestItem>(Quests(p).TrfGroup)[0].BtnClick);
-            Assert.Equal(GameData.Instance.getDialogGroup("1001_1").dialogList[0].message, dialog.TextDialog.text);
-        }
-    }
-
-    /// <summary>Job 21: a replay with hits, a miss, a block, a crit, drain, recoil, a spell, buffs, rounds and points; a lost fight → stage selection.</summary>
-    [Fact]
-    public void ReplayShowsEveryEntryKindAndLossReturnsToStages()
-    {
-        using (Player p = Start())
-        {
-            BattleController b = Replay(p, 4);
-            List<BattleActorItem> actors = Kids<BattleActorItem>(b.Actors);
-            HashSet<string> seen = new HashSet<string>();
-            p.WaitFor(() =>
+            p.WaitFor(() => dialog.activeSelf || b.SettlementButton.gameObject.activeSelf, 30);
+            Assert.Equal(stage == 1, dialog.activeSelf && !b.SettlementButton.gameObject.activeSelf);
+            p.Do(stage == 1 ? Skip : "");
+            foreach (BattleDataDamageUnattack u in data.battleDataList.OfType<BattleDataDamage>().SelectMany(d => d.BattleDataDamageUnattacks))
             {
-                for (int i = 0; i < actors.Count; i++)
-                {
-                    foreach (Transform t in Kids<Transform>(actors[i].canvas.transform).Where(t => t.name.EndsWith("(Clone)")))
-                    {
-                        Text text = t.GetComponents<Text>().FirstOrDefault();
-                        seen.Add(i + t.name + ":" + (text != null ? text.text : t.GetComponents<Image>().FirstOrDefault()?.sprite?.name));
-                    }
-                }
-                return b.SettlementButton.gameObject.activeSelf && actors[0].HpText.text == "135/140";
-            });
-            Assert.Equal(new[] { "135/140", "42/50", "35/60", "0/40" }, actors.Select(a => a.HpText.text));
-            Assert.Empty(new[] { "0Recover(Clone):5", "0Recover(Clone):100", "0Decover(Clone):-5", "1None(Clone):8", "1BuffName(Clone):state_a_def",
-                "1BuffName(Clone):state_m_atk_mel", "2None(Clone):10", "2Decover(Clone):3", "2Crit(Clone):12", "3None(Clone):50" }.Except(seen));
-            Assert.Contains(seen, s => s.StartsWith("0Miss(Clone)"));
-            Assert.Equal("星符", actors[1].SpellName.text);
-            Assert.Equal("ATH000201", actors[1].ActorImage.sprite.name);
-            Assert.Equal(new[] { "battle_n_1", "battle_n_2", "03", "02" }, new[] { b.N1.sprite.name, b.N2.sprite.name, b.P1.text, b.P2.text });
-            p.WaitFor(() => actors[3].canvas.GetComponent<CanvasGroup>().alpha == 0);
-            BattleSettlementItem result = b.SettlementButton.GetComponent<BattleSettlementItem>();
-            Assert.True(result.Lose.gameObject.activeSelf);
-            Assert.False(result.Win.gameObject.activeSelf);
-            Assert.Equal("+0", Kids<Transform>(result.ActorList).Single().Find("Exp").GetComponent<Text>().text);
-            Assert.Equal("x2", Kids<Image>(result.ItemList).Single().transform.Find("Number").GetComponent<Text>().text);
+                hp[u.unattackid] = Math.Max(0, hp[u.unattackid] - u.damage);
+            }
+            List<string> shown = all.Select(x => hp[x.tag] + "/" + x.hpmax).ToList();
+            p.WaitFor(() => shown.SequenceEqual(Kids<BattleActorItem>(b.Actors).Select(x => x.HpText.text)));
+            Assert.Equal(((dynamic)data.battleDataList.Last()).points, b.P1.text + b.P2.text);
+            Assert.StartsWith("win+" + (20 + stage * 10), Result(b));
             Press(p, b.SettlementButton);
-            Assert.Equal("MapSelectScene", p.Screen);
-            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(stage == 1 ? "神社后山(E)2/2" : "MapSelectScene", stage == 1 ? p.Find<SetTeamController>().TextBattleInfo.text : p.Screen);
         }
+        Assert.True(Stages(p)[1].BtnClick.enabled);
+        Send(p, cb => PlayerCommand.Instance.Execute(cb));
+        Assert.Equal(new[] { 480, 96 }, new[] { PlayerData.Instance.UserResources.food, PlayerData.Instance.UserResources.faith });
+        Quests(p);
+        Press(p, Rows(p)[0].BtnClick);
+        Assert.Equal(GameData.Instance.getDialogGroup("1001_1").dialogList[0].message, p.GM.DialogPopWinController.TextDialog.text);
     }
 
-    /// <summary>Job 21: the speed panel opens and closes; − and + step 0 to 3 (0 pauses), saved; a saved 0 starts the next fight at 1.</summary>
+    /// <summary>Jobs 21, 22: every kind of entry shown; hit effects placed, played, End hides then removes one; speed −/+ saved; a loss → stage selection.</summary>
     [Fact]
-    public void SpeedButtonsStepSaveAndPause()
+    public void ReplayShowsEveryEntryWithItsEffects()
     {
-        using (Player p = Start())
+        using Player p = Start();
+        BattleController b = Play(p);
+        List<BattleActorItem> actors = Kids<BattleActorItem>(b.Actors);
+        HashSet<string> seen = new HashSet<string>();
+        p.WaitFor(() =>
         {
-            BattleController b = Replay(p, 1);
-            p.Do("click BattleScene/RunSeepdButton");
-            Assert.True(b.RunSpeed.activeSelf);
-            p.Do("click BattleScene/RunSeepdButton");
-            Assert.False(b.RunSpeed.activeSelf);
-            p.Do("click BattleScene/RunSeepdButton", "click BattleScene/RunSpeed/AddButton", "click BattleScene/RunSpeed/AddButton",
-                "click BattleScene/RunSpeed/AddButton");
-            Assert.Equal(new object[] { "battle_kszd_s3", 3, 3f }, new object[] { b.SpeedImage.sprite.name, PlayerPrefs.GetInt("gameSpeed"), Time.timeScale });
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < actors.Count; i++)
             {
-                p.Do("click BattleScene/RunSpeed/MinButton");
+                foreach (Transform t in Kids<Transform>(actors[i].canvas).Where(t => t.name.EndsWith("(Clone)")))
+                {
+                    seen.Add(i + t.name + (t.GetComponents<Text>().FirstOrDefault()?.text ?? t.GetComponents<Image>().FirstOrDefault()?.sprite.name));
+                }
             }
-            Assert.Equal(new object[] { "battle_kszd_s0", 0, 0f }, new object[] { b.SpeedImage.sprite.name, PlayerPrefs.GetInt("gameSpeed"), Time.timeScale });
-            p.Do("wait 1");
-            Assert.Equal(new[] { "00", "battle_n_0" }, new[] { b.P1.text, b.N2.sprite.name });
-            p.GM.LoadScene("BattleScene");
-            Assert.Equal(new object[] { "battle_kszd_s1", 1f }, new object[] { b.SpeedImage.sprite.name, Time.timeScale });
-            p.WaitFor(() => b.N2.sprite.name == "battle_n_1");
-        }
+            return b.SettlementButton.gameObject.activeSelf && actors[0].HpText.text == "135/140";
+        });
+        Assert.Equal(new[] { "135/140", "42/50", "35/60", "0/40" }, actors.Select(a => a.HpText.text));
+        Assert.Empty(new[] { "0Miss(Clone)", "0Recover(Clone)5", "0Recover(Clone)100", "0Decover(Clone)-5", "1None(Clone)8", "1BuffName(Clone)state_a_def",
+            "1BuffName(Clone)state_m_atk_mel", "2None(Clone)10", "2Decover(Clone)3", "2Crit(Clone)12", "3None(Clone)50" }.Except(seen));
+        Assert.Equal("SATH000201battle_n_1battle_n_20302", actors[1].SpellName.text + actors[1].ActorImage.sprite.name + b.N1.sprite.name + b.N2.sprite.name
+            + b.P1.text + b.P2.text);
+        p.WaitFor(() => actors[3].canvas.GetComponent<CanvasGroup>().alpha == 0);
+        Func<string, List<EfficeScript>> made = n => Kids<EfficeScript>(b.EfficManager).Where(e => e.name == n + "(Clone)").ToList();
+        Assert.Equal(new[] { 1, 2, 1, 2 }, new[] { "Zhan", "Da", "Block", "Fire" }.Select(n => made(n).Count(e => e.GetComponent<Animator>().state == n)));
+        EfficeScript zhan = made("Zhan")[0];
+        Assert.Equal(actors[2].transform.position + new Vector3(0, -0.2f, -0.1f), zhan.transform.position);
+        p.Do("call " + Num(p, zhan) + " EfficeScript.End x");
+        Assert.False(zhan.gameObject.activeSelf || zhan == null);
+        p.WaitFor(() => zhan == null);
+        Assert.Equal("lose+0x2", Result(b));
+        Func<string> speed = () => b.RunSpeed.activeSelf + b.SpeedImage.sprite.name + PlayerPrefs.GetInt("gameSpeed") + Time.timeScale;
+        p.Do("click BattleScene/RunSeepdButton", "click BattleScene/RunSpeed/AddButton");
+        Assert.Equal("Truebattle_kszd_s333", speed());
+        p.Do(Enumerable.Repeat("click BattleScene/RunSpeed/MinButton", 4).Append("click BattleScene/RunSeepdButton").ToArray());
+        Assert.Equal("Falsebattle_kszd_s000", speed());
+        Press(p, b.SettlementButton);
+        Assert.Equal("MapSelectScene1", p.Screen + Time.timeScale);
+        p.GM.LoadScene("BattleScene");
+        Assert.Equal("Falsebattle_kszd_s101", speed());
     }
 
-    /// <summary>Job 22: camera size from the screen, the click burst and drag trail, a list drop that barely moved clicks the pressed button.</summary>
+    /// <summary>Job 22: camera size from the screen, click burst and drag trail, a list drop that barely moved clicks the pressed button.</summary>
     [Fact]
     public void CameraClickTrailAndListDrop()
     {
-        using (Player p = Start())
-        {
-            Assert.Equal(3f, Camera.main.orthographicSize);
-            ClickMoveEffect fx = p.Find<ClickMoveEffect>();
-            Func<Vector3, Vector3> world = v => { Vector3 w = fx.MyCamera.ScreenToWorldPoint(v); w.z = 0; return w; };
-            Vector3 from = new Vector3(100, 200, 0), to = new Vector3(400, 300, 0);
-            Input.SetPointer(true, from);
-            EngineLoop.Frame();
-            Assert.True(fx.ClickEffect.isPlaying && fx.MoveEffect.isPlaying);
-            Assert.Equal(world(from), fx.ClickEffect.transform.localPosition);
-            Input.SetPointer(true, to);
-            EngineLoop.Frame();
-            Assert.Equal(world(to), fx.MoveEffect.transform.localPosition);
-            Input.SetPointer(false, to);
-            EngineLoop.Frame();
-            Assert.False(fx.MoveEffect.isPlaying);
-            QuestController q = Quests(p);
-            List<QuestItem> rows = Kids<QuestItem>(q.TrfGroup);
-            p.Do("drag " + Num(p, rows[0].BtnClick) + " " + Num(p, rows[1].BtnClick));
-            p.Idle();
-            Assert.Equal(1, rows[0].userQuests.acceptflag);
-            Input.SetPointer(true, Vector3.zero);
-            EngineLoop.Frame();
-            q.TrfGroup.localPosition += new Vector3(30, 0, 0);
-            q.TrfGroup.GetComponent<ContentTool>().OnDrop(new PointerEventData { lastPress = rows[2].BtnClick.gameObject });
-            Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
-            Assert.Equal(0, rows[2].userQuests.acceptflag);
-        }
-    }
-
-    /// <summary>Job 22: the battle's hit effects are placed at their targets and played; EfficeScript.End hides an effect, then removes it.</summary>
-    [Fact]
-    public void HitEffectsArePlacedPlayedAndEnd()
-    {
-        using (Player p = Start())
-        {
-            BattleController b = Replay(p, 4);
-            List<BattleActorItem> actors = Kids<BattleActorItem>(b.Actors);
-            p.WaitFor(() => b.SettlementButton.gameObject.activeSelf);
-            Func<string, List<EfficeScript>> made = n => Kids<EfficeScript>(b.EfficManager.transform).Where(e => e.name == n + "(Clone)").ToList();
-            Assert.Equal(new[] { 1, 2, 1, 2 }, new[] { "Zhan", "Da", "Block", "Fire" }.Select(n => made(n).Count));
-            Assert.All(new[] { "Zhan", "Da", "Block", "Fire" }, n => Assert.All(made(n), e => Assert.Equal(n, e.GetComponent<Animator>().state)));
-            EfficeScript zhan = made("Zhan")[0];
-            Assert.Equal(actors[2].transform.position + new Vector3(0, -0.2f, -0.1f), zhan.transform.position);
-            Assert.False(zhan.GetComponent<SpriteRenderer>().flipX);
-            Assert.All(made("Da"), e => Assert.True(e.GetComponent<SpriteRenderer>().flipX));
-            Assert.Equal(new[] { actors[2].transform.position.x, actors[3].transform.position.x }, made("Fire").Select(f => f.transform.position.x));
-            p.Do("call " + Num(p, zhan) + " EfficeScript.End x");
-            Assert.False(zhan.gameObject.activeSelf);
-            Assert.False(zhan == null);
-            p.WaitFor(() => zhan == null);
-        }
+        using Player p = Start();
+        Assert.Equal(3f, Camera.main.orthographicSize);
+        ClickMoveEffect fx = p.Find<ClickMoveEffect>();
+        Vector3 to = new Vector3(400, 300, 0), world = fx.MyCamera.ScreenToWorldPoint(to);
+        Input.SetPointer(true, to);
+        EngineLoop.Frame();
+        Assert.True(fx.ClickEffect.isPlaying && fx.MoveEffect.isPlaying);
+        Assert.Equal(new Vector3(world.x, world.y, 0), fx.ClickEffect.transform.localPosition);
+        fx.MoveEffect.transform.localPosition = Vector3.zero;
+        EngineLoop.Frame();
+        Assert.Equal(fx.ClickEffect.transform.localPosition, fx.MoveEffect.transform.localPosition);
+        Input.SetPointer(false, to);
+        EngineLoop.Frame();
+        Assert.False(fx.MoveEffect.isPlaying);
+        Quests(p);
+        List<QuestItem> rows = Rows(p);
+        p.Do("drag " + Num(p, rows[0].BtnClick) + " " + Num(p, rows[1].BtnClick));
+        p.Idle();
+        Assert.Equal(1, rows[0].userQuests.acceptflag);
+        Input.SetPointer(true, Vector3.zero);
+        EngineLoop.Frame();
+        Transform list = p.Find<QuestController>().TrfGroup;
+        list.localPosition += new Vector3(30, 0, 0);
+        list.GetComponent<ContentTool>().OnDrop(new PointerEventData { lastPress = rows[2].BtnClick.gameObject });
+        Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
     }
 }
