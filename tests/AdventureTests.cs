@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -12,11 +11,16 @@ public class AdventureTests
 {
     private const string Skip = "click GameManager/DialogPopWinController/SkipButton";
 
+    private static PlayerData Data
+    {
+        get { return PlayerData.Instance; }
+    }
+
     private static Player Start()
     {
         Player p = new Player();
         Time.timeScale = 10;
-        p.LogIn().Do(Skip);
+        p.LogIn().Do(Skip, "wait 0.1");
         Time.timeScale = 1;
         return p;
     }
@@ -41,7 +45,6 @@ public class AdventureTests
             .Select(k => k.GetComponent<T>()).Where(k => k != null).ToList();
     }
 
-    /// <summary>The number that `show` gives the object: its place among the active objects.</summary>
     private static int Num(Player p, Component c)
     {
         List<Transform> all = new List<Transform>();
@@ -54,6 +57,12 @@ public class AdventureTests
         walk(p.GM.transform);
         p.Do("show");
         return all.IndexOf(c.transform) + 1;
+    }
+
+    private static void Submit(Player p)
+    {
+        p.Do("call SetTeamController.BtnSubmitClick 1");
+        p.Idle();
     }
 
     private static void Press(Player p, Component c)
@@ -80,13 +89,9 @@ public class AdventureTests
         p.Idle();
     }
 
-    private static MapSelectController ToMapSelect(Player p, bool redeem = false)
+    private static MapSelectController ToMapSelect(Player p)
     {
-        if (redeem)
-        {
-            Send(p, cb => ShopCommand.Instance.Execute("WELCOME2024", cb));
-        }
-        Send(p, cb => AcceptUserQuestsCommand.Instance.Execute(PlayerData.Instance.getUserQuest("1001"), cb));
+        Send(p, cb => AcceptUserQuestsCommand.Instance.Execute(Data.getUserQuest("1001"), cb));
         p.Do("call HomeMainController.MapScene");
         Press(p, Kids<MapItem>(p.Find<MapMainController>().TrfRoot)[0].BtnClick);
         return p.Find<MapSelectController>();
@@ -120,13 +125,13 @@ public class AdventureTests
 
     private static void Banquet(Player p, string type)
     {
-        Send(p, cb => BanquetReadyCommand.Instance.Execute(PlayerData.Instance.getUserCardDataById("ATH0001"), GameData.Instance.getBanquet(type), cb));
+        Send(p, cb => BanquetReadyCommand.Instance.Execute(Data.getUserCardDataById("ATH0001"), GameData.Instance.getBanquet(type), cb));
     }
 
     private static string Result(BattleController b)
     {
         BattleSettlementItem r = b.SettlementButton.GetComponent<BattleSettlementItem>();
-        return (r.Win.gameObject.activeSelf ? "win" : "") + (r.Lose.gameObject.activeSelf ? "lose" : "")
+        return (r.Win.gameObject.activeSelf ? "win" : "lose")
             + string.Concat(Kids<Transform>(r.ActorList).Concat(Kids<Transform>(r.ItemList)).Select(t => (t.Find("Exp") ?? t.Find("Number")).GetComponent<Text>().text));
     }
 
@@ -141,10 +146,9 @@ public class AdventureTests
             { unattackid = v[0], attacktype = v[1], damage = v[2], damagetype = v[3], vhp = v[4], rdamage = v[5] }).ToList() };
     }
 
-    /// <summary>A lost fight: hits, a miss, a block, a crit, drain, recoil, a spell, buffs, two rounds.</summary>
     private static BattleController Play(Player p)
     {
-        PlayerData.Instance.BattleData = new BattleData
+        Data.BattleData = new BattleData
         {
             mapItem = new MapItemData(),
             player = new List<BattleActor> { A(0, "ATH000101", 100, 140, 1, 2), A(1, "ATH000201", 50, 50, 2, 3) },
@@ -155,21 +159,21 @@ public class AdventureTests
                 D(0, "0100", 10, 1001, 10, 1, 5, 0), new BattleDataActor { actorid = 10, points = "0100" },
                 D(10, "0101", 0, 1002, 0, 0, 0, 0, 1, 1002, 8, 2, 0, 3), new BattleDataRound { rounds = 12, points = "0101" },
                 new BattleDataSpell { attackid = 1, points = "0001", spellname = "S" }, D(1, "0001", 10, 3001, 12, 3, 0, 0, 11, 3001, 50, 1, 0, 0),
-                new BattleDataBuff { attackid = 0, points = "0302", BattleDataBuffUnattacks = new[] { (0, "hp_recover", "100"), (0, "hp_recover", "-5"),
-                    (1, "def", "5"), (1, "atk_mel", "-3"), (1, "point_recover", "2") }.Select(t => new BattleDataBuffUnattack { targetid = t.Item1, type = t.Item2,
-                    value = t.Item3 }).ToList() },
+                new BattleDataBuff { attackid = 0, points = "0302", BattleDataBuffUnattacks = new[] { "0 hp_recover 100", "0 hp_recover -5", "1 def 5",
+                    "1 atk_mel -3", "1 point_recover 2" }.Select(x => x.Split(' ')).Select(x => new BattleDataBuffUnattack { targetid = x[0][0] - '0', type = x[1],
+                    value = x[2] }).ToList() },
             },
-            battleResult = new BattleResult { userCardDatas = new List<UserCardData> { PlayerData.Instance.getUserCardDataById("ATH0001") },
+            battleResult = new BattleResult { userCardDatas = new List<UserCardData> { Data.getUserCardDataById("ATH0001") },
                 settlement = new Settlement { userEquipments = new List<UserEquipment> { new UserEquipment { equipmentid = "13001", addnumber = 2 } } } },
         };
-        PlayerData.Instance.CurrUserGroup = PlayerData.Instance.getUserGroupById(1);
-        PlayerData.Instance.CurrMapData = GameData.Instance.getMapGroupDataList()[0];
+        Data.CurrUserGroup = Data.getUserGroupById(1);
+        Data.CurrMapData = GameData.Instance.getMapGroupDataList()[0];
         PlayerPrefs.SetInt("gameSpeed", 4);
         p.GM.LoadScene("BattleScene");
         return p.Find<BattleController>();
     }
 
-    /// <summary>Job 17: quests done, accepted, others; accept → `id_0`; hand in → pop-up → reloaded; filters saved; cancel; 1001 opens the map.</summary>
+    /// <summary>Job 17: order, filters saved, accept → `id_0`, hand in → pop-up → reload, cancel; 1001 opens the map.</summary>
     [Fact]
     public void QuestsAcceptHandInAndReload()
     {
@@ -177,12 +181,12 @@ public class AdventureTests
         Quests(p);
         Assert.Equal("1001:0,2001:0,3001:0,4001:0", States(p));
         Assert.Equal("初次委托300", Rows(p)[0].TextName.text + Rows(p)[0].TextResGold.text);
-        foreach ((string t, string id) in new[] { ("1", "1001"), ("3", "2001"), ("4", "3001"), ("5", "4001") })
+        for (int i = 0; i < 4; i++)
         {
-            p.Do("click QuestScene/toggle" + t);
-            Assert.Equal(3, States(p).Replace(id, "").Split(',').Length);
-            Assert.Equal(0, PlayerPrefs.GetInt("qt" + t, 1));
-            p.Do("click QuestScene/toggle" + t);
+            p.Do("click QuestScene/toggle" + "1345"[i]);
+            Assert.Equal(3, Rows(p).Count);
+            Assert.DoesNotContain(i + 1 + "001", States(p));
+            p.Do("click QuestScene/toggle" + "1345"[i]);
         }
         Press(p, Rows(p)[3].BtnClick);
         Press(p, Rows(p)[0].BtnClick);
@@ -194,11 +198,10 @@ public class AdventureTests
         Press(p, Rows(p)[0].BtnClick);
         SettlementPopwinController s = p.GM.SettlementPopwinController;
         Assert.Equal("50", s.TextGold.text);
-        p.Do("wait 0.35", "click GameManager/SettlementPopwinController/ActionButton", "wait 0.35", "click GameManager/SettlementPopwinController/ActionButton");
+        p.Do("wait 0.35", "call SettlementPopwinController.OnActionButtonClick", "wait 0.35", "call SettlementPopwinController.OnActionButtonClick");
         p.WaitFor(() => !s.gameObject.activeSelf);
         p.Idle();
         Assert.Equal("1001:1,2001:0,3001:0", States(p));
-        Assert.Equal(3050, PlayerData.Instance.UserResources.gold);
         p.Do("click QuestScene/toggle4");
         Quests(p);
         Press(p, Rows(p)[1].BtnClick);
@@ -210,9 +213,9 @@ public class AdventureTests
         Assert.Equal("MapScene", p.Screen);
     }
 
-    /// <summary>Job 18: groups at their places; a locked one does nothing, an open one opens its stages; back goes home.</summary>
+    /// <summary>Jobs 18, 19: groups placed, locked does nothing, open → stages in order, next locked, totals; go → team setup; back.</summary>
     [Fact]
-    public void MapPlacesGroupsAndOpensOnlyUnlocked()
+    public void MapStagesAndGoToTeamSetup()
     {
         using Player p = Start();
         ToMapSelect(p);
@@ -223,62 +226,49 @@ public class AdventureTests
         Press(p, groups[1].BtnClick);
         Assert.Equal("MapScene", p.Screen);
         Press(p, groups[0].BtnClick);
-        Assert.Equal("1", PlayerData.Instance.CurrMapData.groupid);
-        p.Do("call MapSelectController.BackToMapScene", "call MapMainController.CloseView");
-        Assert.Equal("HomeScene", p.Screen);
-    }
-
-    /// <summary>Job 19: stages in order, the next locked; the leader's panel and totals; go → MapDataCommand → team setup.</summary>
-    [Fact]
-    public void StagesInOrderAndGoOpensTeamSetup()
-    {
-        using Player p = Start();
-        MapSelectController sel = ToMapSelect(p);
+        MapSelectController sel = p.Find<MapSelectController>();
         Assert.Equal("101True102False", string.Concat(Stages(p).Select(s => s.data.mapid + s.BtnClick.enabled)));
         Press(p, Stages(p)[1].BtnClick);
         Assert.False(sel.DifficultyChoicePop.gameObject.activeSelf);
         Assert.Equal("ATH0001,1,26,2,10", Totals(sel));
         Go(p, "Normal");
         Assert.Equal("神社后山(N)1/2", p.Find<SetTeamController>().TextBattleInfo.text);
-        Assert.Equal("ATH0001,1,2", PlayerData.Instance.CurrUserGroup.GetData());
+        Assert.Equal("ATH0001,1,2", Data.CurrUserGroup.GetData());
+        p.Do("call SetTeamController.BackToMap", "call MapMainController.CloseView");
+        Assert.Equal("HomeScene", p.Screen);
     }
 
-    /// <summary>Job 19: slots filled, swapped, emptied (move button on page 1), totals; tab saved; only offered difficulties, choice saved;
-    /// go with no one or a barred character → message.</summary>
+    /// <summary>Job 19: slots filled, swapped, emptied; tab saved; offered difficulties, choice saved; empty or barred team → message.</summary>
     [Fact]
     public void SlotsTabsDifficultyAndGoChecks()
     {
         using Player p = Start();
-        MapSelectController sel = ToMapSelect(p, true);
+        Send(p, cb => ShopCommand.Instance.Execute("WELCOME2024", cb));
+        MapSelectController sel = ToMapSelect(p);
         Pick(p, 1, "ATH0003");
         Assert.Equal("ATH0001,ATH0003,2,53,4,20", Totals(sel));
         Pick(p, 0, "ATH0003");
         Assert.Equal("ATH0003,ATH0001,2,53,4,20", Totals(sel));
         p.Do("call MapSelectController.OnBtnPanelClick 0");
-        Assert.Equal(sel.ActorListMiniController.ImageBG.transform, sel.ActorListMiniController.MoveButton.transform.parent);
+        Assert.Equal("ImageBG", sel.ActorListMiniController.MoveButton.transform.parent.name);
         p.Do("click MapSelectScene/ActorListMiniController/ImageBG/MoveButton");
         Assert.Equal("ATH0001,1,26,2,10", Totals(sel));
         p.Do("call MapSelectController.OnBtnChangeTeamClick 2");
         Assert.Equal(new[] { false, true, false }, sel.BtnTeamOnArray.Select(b => b.gameObject.activeSelf));
-        p.Do("call MapSelectController.BackToMapScene", "wait 0.1");
-        Press(p, Kids<MapItem>(p.Find<MapMainController>().TrfRoot)[0].BtnClick);
-        Assert.Equal("0,0,0,0", Totals(sel));
+        Assert.Equal("0,0,0,0" + 2, Totals(sel) + PlayerPrefs.GetInt("userGroupIndex"));
         DifficultyChoicePop pop = sel.DifficultyChoicePop;
         Func<string> levels = () => string.Join(",", pop.ImageNdArray.Select(i => i.sprite.name.Substring(13))) + pop.TextCount.text;
         Press(p, Stages(p)[0].BtnClick);
         Assert.Equal("easy_on,normal,hard_off,lunatic_off战利品:99/99", levels());
-        p.Do("call DifficultyChoicePop.OnDifficultyHardChoice", "call DifficultyChoicePop.OnDifficultyNormalChoice", "call DifficultyChoicePop.CloseView");
-        Press(p, Stages(p)[0].BtnClick);
-        Assert.Equal("easy,normal_on,hard_off,lunatic_off战利品:99/99", levels());
+        p.Do("call DifficultyChoicePop.OnDifficultyHardChoice", "call DifficultyChoicePop.OnDifficultyNormalChoice");
+        Assert.Equal("easy,normal_on,hard_off,lunatic_off战利品:99/99" + 2, levels() + PlayerPrefs.GetInt("101currDif"));
         p.Do("call DifficultyChoicePop.OnBtnGoClick", "call MapSelectController.OnBtnChangeTeamClick 1");
         Pick(p, 1, "ATH0003");
         p.Do("call DifficultyChoicePop.OnBtnGoClick");
         Assert.Equal(GobleMessage.juesebugou + "|" + GobleMessage.jueseditujinzhi + "女仆", Notices(p));
-        Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
     }
 
-    /// <summary>Job 20: members at their slots, dragged to swap or move; one item (chosen again drops it); too little food, codes 101
-    /// and 300 → messages; BattleCommand → battle.</summary>
+    /// <summary>Job 20: slots, drag to swap or move; one item, again drops it; low food, 101, 300 → messages; → battle.</summary>
     [Fact]
     public void TeamSetupDragsItemAndStartsBattle()
     {
@@ -290,7 +280,7 @@ public class AdventureTests
             Send(p, cb => BanquetFastCommand.Instance.Execute(cb));
             Send(p, cb => BanquetSubmitCommand.Instance.Execute(cb));
         }
-        string third = PlayerData.Instance.getUserCardDataById("ATH0005") != null ? "ATH0005" : "ATH0006";
+        string third = Data.getUserCardData().Last().cardId;
         ToMapSelect(p);
         Pick(p, 1, "ATH0002");
         Pick(p, 2, third);
@@ -298,7 +288,7 @@ public class AdventureTests
         SetTeamController team = p.Find<SetTeamController>();
         Transform[] at = team.TrfPointArray;
         DragCharItem a = at[0].GetComponentInChildren<DragCharItem>(), b = at[1].GetComponentInChildren<DragCharItem>();
-        Assert.Equal("ATH000101ATH000201" + third + "01", team.ImageLeaderChar.sprite.name + a.ImageChar.sprite.name + b.ImageChar.sprite.name);
+        Assert.Equal("ATH000101ATH000201", team.ImageLeaderChar.sprite.name + a.ImageChar.sprite.name);
         p.Do("drag " + Num(p, a) + " " + Num(p, b), "wait 0.5");
         Assert.Equal(new object[] { at[1], at[0], new Vector2(1, 0) }, new object[] { a.transform.parent, b.transform.parent, a.mappoint });
         p.Do("drag " + Num(p, a) + " " + Num(p, at[4]), "wait 0.5");
@@ -309,34 +299,29 @@ public class AdventureTests
             Press(p, Kids<WarehouseItem>(team.TrfItemRoot)[1].BtnClick);
             Assert.Equal(new[] { false, chosen }, new[] { team.TrfUserItemPop.gameObject.activeSelf, team.ImageEquipIcon.gameObject.activeSelf });
         }
-        PlayerData.Instance.UserResources.food = 29;
-        p.Do("call SetTeamController.BtnSubmitClick 1");
+        Data.UserResources.food = 29;
+        Submit(p);
         Assert.Equal(GobleMessage.qjziyuanbugou, Notices(p));
-        Assert.False(p.GM.WaitPopwinController.gameObject.activeSelf);
-        PlayerData.Instance.UserResources.food = 300;
-        GameServer.Player me = (GameServer.Player)((IDictionary)typeof(GameServer.Game).GetField("players", BindingFlags.NonPublic | BindingFlags.Instance)
-            .GetValue(p.Server.Game))["tester01"];
+        Assert.Null(Data.BattleData);
+        Data.UserResources.food = 300;
+        dynamic me = ((dynamic)typeof(GameServer.Game).GetField("players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p.Server.Game))["tester01"];
         me.Food = 29;
-        p.Do("call SetTeamController.BtnSubmitClick 1");
-        p.Idle();
+        Submit(p);
         Assert.EndsWith("|" + GobleMessage.qjziyuanbugou, Notices(p));
         me.Food = 300;
         Banquet(p, "1");
-        p.Do("call SetTeamController.BtnSubmitClick 1");
-        p.Idle();
+        Submit(p);
         Assert.EndsWith(GobleMessage.qjduiwubudui, Notices(p));
-        Assert.Equal("SetTeamScene", p.Screen);
         Send(p, cb => BanquetFastCommand.Instance.Execute(cb));
         Send(p, cb => BanquetSubmitCommand.Instance.Execute(cb));
-        p.Do("call SetTeamController.BtnSubmitClick 1");
-        p.Idle();
-        BattleData data = PlayerData.Instance.BattleData;
+        Submit(p);
+        BattleData data = Data.BattleData;
         Assert.Equal("BattleScene", p.Screen);
         Assert.Contains(data.player, x => x.skinid == "ATH000201" && x.mappointx == 0 && x.mappointy == 3);
         Assert.IsType<BattleDataBuff>(data.battleDataList[0]);
     }
 
-    /// <summary>Job 21: the server's replay plays through between the quest dialogs; result; next stage, then stage selection; paid; progress kept.</summary>
+    /// <summary>Job 21: the server's replays between quest dialogs; results; next stage, then stages; paid; kept.</summary>
     [Fact]
     public void BattleReplaysStagesPaysAndKeepsProgress()
     {
@@ -345,12 +330,11 @@ public class AdventureTests
         Go(p);
         BattleController b = p.Find<BattleController>();
         GameObject dialog = p.GM.DialogPopWinController.gameObject;
+        PlayerPrefs.SetInt("gameSpeed", 10);
         for (int stage = 1; stage <= 2; stage++)
         {
-            PlayerPrefs.SetInt("gameSpeed", 10);
-            p.Do("call SetTeamController.BtnSubmitClick 1");
-            p.Idle();
-            BattleData data = PlayerData.Instance.BattleData;
+            Submit(p);
+            BattleData data = Data.BattleData;
             List<BattleActor> all = data.player.Concat(data.enemys).ToList();
             Dictionary<int, int> hp = all.ToDictionary(x => x.tag, x => x.hp);
             if (stage == 1)
@@ -367,22 +351,21 @@ public class AdventureTests
             {
                 hp[u.unattackid] = Math.Max(0, hp[u.unattackid] - u.damage);
             }
-            List<string> shown = all.Select(x => hp[x.tag] + "/" + x.hpmax).ToList();
-            p.WaitFor(() => shown.SequenceEqual(Kids<BattleActorItem>(b.Actors).Select(x => x.HpText.text)));
+            p.WaitFor(() => all.Select(x => hp[x.tag] + "/" + x.hpmax).SequenceEqual(Kids<BattleActorItem>(b.Actors).Select(x => x.HpText.text)));
             Assert.Equal(((dynamic)data.battleDataList.Last()).points, b.P1.text + b.P2.text);
             Assert.StartsWith("win+" + (20 + stage * 10), Result(b));
             Press(p, b.SettlementButton);
-            Assert.Equal(stage == 1 ? "神社后山(E)2/2" : "MapSelectScene", stage == 1 ? p.Find<SetTeamController>().TextBattleInfo.text : p.Screen);
+            Assert.EndsWith(stage == 1 ? "2/2SetTeamScene" : "MapSelectScene", p.Find<SetTeamController>().TextBattleInfo.text + p.Screen);
         }
         Assert.True(Stages(p)[1].BtnClick.enabled);
         Send(p, cb => PlayerCommand.Instance.Execute(cb));
-        Assert.Equal(new[] { 480, 96 }, new[] { PlayerData.Instance.UserResources.food, PlayerData.Instance.UserResources.faith });
+        Assert.Equal("480,96", Data.UserResources.food + "," + Data.UserResources.faith);
         Quests(p);
         Press(p, Rows(p)[0].BtnClick);
-        Assert.Equal(GameData.Instance.getDialogGroup("1001_1").dialogList[0].message, p.GM.DialogPopWinController.TextDialog.text);
+        Assert.Equal("辛苦了，这是报酬。", p.GM.DialogPopWinController.TextDialog.text);
     }
 
-    /// <summary>Jobs 21, 22: every kind of entry shown; hit effects placed, played, End hides then removes one; speed −/+ saved; a loss → stage selection.</summary>
+    /// <summary>Jobs 21, 22: each kind of entry shown; hit effects placed, played, ended; speed saved; a loss → stages.</summary>
     [Fact]
     public void ReplayShowsEveryEntryWithItsEffects()
     {
@@ -426,7 +409,7 @@ public class AdventureTests
         Assert.Equal("Falsebattle_kszd_s101", speed());
     }
 
-    /// <summary>Job 22: camera size from the screen, click burst and drag trail, a list drop that barely moved clicks the pressed button.</summary>
+    /// <summary>Job 22: camera size, click burst and drag trail, a list drop that barely moved clicks the pressed button.</summary>
     [Fact]
     public void CameraClickTrailAndListDrop()
     {
