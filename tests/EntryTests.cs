@@ -233,6 +233,7 @@ public class EntryTests
             Assert.False(d.BgDialog.enabled);
             p.Do("wait 0.25");
             d.OnActionButtonClick();
+            System.Threading.Thread.Sleep(20);
             d.OnActionButtonClick();
             Assert.Equal("那就先去看看委托板吧。", d.TextDialog.text);
             Assert.Equal(0, PlayerPrefs.GetInt("firstLogin", 0));

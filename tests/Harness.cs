@@ -92,7 +92,8 @@ public sealed class Player : IDisposable
     {
         WaitFor(() => Screen == "LoginScene");
         Do("type LoginScene/Username " + user, "type LoginScene/Password " + password, "click LoginScene/BtnLogin");
-        WaitFor(() => Screen == "HomeScene");
+        // Home asks for the player data; the top bar is filled from its reply.
+        WaitFor(() => Screen == "HomeScene" && GM.HomeTopController.GameName.text != "");
         Idle();
         return this;
     }
