@@ -81,6 +81,7 @@ public class BanquetMainController : MonoBehaviour
         }
         if (PlayerData.Instance.getUserCardDataById("ATH0002") == null)
         {
+            buttons[0].gameObject.SetActive(true);
             buttons[1].gameObject.SetActive(false);
             buttons[2].gameObject.SetActive(false);
             buttons[3].gameObject.SetActive(false);
@@ -88,6 +89,9 @@ public class BanquetMainController : MonoBehaviour
         else
         {
             buttons[0].gameObject.SetActive(false);
+            buttons[1].gameObject.SetActive(true);
+            buttons[2].gameObject.SetActive(true);
+            buttons[3].gameObject.SetActive(true);
         }
 
         if (PlayerData.Instance.UserBanquet.banquet_state == 2)

@@ -19,7 +19,7 @@ public class RegisMainController : MonoBehaviour
         string email = Email.text;
         if (!Regex.IsMatch(gamename, "^[一-龥]+$") || gamename.Length >= 7 || gamename.Length <= 1)
         {
-            if (!Regex.IsMatch(gamename, "^[a-zA-Z]+$") || gamename.Length >= 13 || gamename.Length <= 4)
+            if (!Regex.IsMatch(gamename, "^[a-zA-Z]+$") || gamename.Length >= 13 || gamename.Length <= 3)
             {
                 GameManager.Instance.SureOptionPopwinController.OpenView("昵称必须为2-6个中文 或者 4~12个英文字母");
                 return;

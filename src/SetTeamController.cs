@@ -264,6 +264,7 @@ public class SetTeamController : MonoBehaviour
         {
             userGroup.actorList.Add(new UserActor
             {
+                tag = i + 1,
                 mappointx = (int)DragCharItemList[i].mappoint.x,
                 mappointy = (int)DragCharItemList[i].mappoint.y,
                 userCardData = DragCharItemList[i].userCardData

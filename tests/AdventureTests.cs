@@ -326,7 +326,11 @@ public class AdventureTests
     public void BattleReplaysStagesPaysAndKeepsProgress()
     {
         using Player p = Start();
+        Banquet(p, "1");
+        Send(p, cb => BanquetFastCommand.Instance.Execute(cb));
+        Send(p, cb => BanquetSubmitCommand.Instance.Execute(cb));
         ToMapSelect(p);
+        Pick(p, 1, "ATH0002");
         Go(p);
         BattleController b = p.Find<BattleController>();
         GameObject dialog = p.GM.DialogPopWinController.gameObject;
@@ -358,8 +362,9 @@ public class AdventureTests
             Assert.EndsWith(stage == 1 ? "2/2SetTeamScene" : "MapSelectScene", p.Find<SetTeamController>().TextBattleInfo.text + p.Screen);
         }
         Assert.True(Stages(p)[1].BtnClick.enabled);
+        Assert.Equal("ATH0001,ATH0002", string.Join(",", p.Find<MapSelectController>().MapCharIdList));
         Send(p, cb => PlayerCommand.Instance.Execute(cb));
-        Assert.Equal("480,96", Data.UserResources.food + "," + Data.UserResources.faith);
+        Assert.Equal("360,94", Data.UserResources.food + "," + Data.UserResources.faith);
         Quests(p);
         Press(p, Rows(p)[0].BtnClick);
         Assert.Equal("辛苦了，这是报酬。", p.GM.DialogPopWinController.TextDialog.text);

@@ -71,7 +71,7 @@ public class EconomyTests
         return e == null ? 0 : e.countnumber;
     }
 
-    /// <summary>Job 14: type, prepare (paid, count down), fast preparation with 30001, hand in → a new character, screen back to its start.</summary>
+    /// <summary>Job 14: type, prepare (paid, count down), fast preparation with 30001, hand in → a new character, screen back to its start; types 2–4 on the next visit.</summary>
     [Fact]
     public void BanquetPreparedFastAndHandedInGivesNewCharacter()
     {
@@ -105,6 +105,11 @@ public class EconomyTests
             p.Do("wait 0.4", "click SettlementPopwinController/ActionButton");
             p.WaitFor(() => b.BanquetType.activeSelf && !b.BanquetDetail.activeSelf && !s.gameObject.activeSelf);
             Assert.Equal(1, PlayerData.Instance.UserBanquet.banquet_state);
+            p.Do("call HomeTopController.OnBtnClick");
+            p.WaitFor(() => p.Screen == "HomeScene");
+            p.Idle();
+            Screen(p, "BanquetScene", "BanquetScene");
+            Assert.Equal(new[] { false, true, true, true }, b.buttons.Select(x => x.gameObject.activeSelf));
         }
     }
 

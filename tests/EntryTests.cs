@@ -199,7 +199,7 @@ public class EntryTests
                 new[] { "Alice", "newuser1", "654321", "654322", "a@b.com", "出入口令不一致" },
                 new[] { "Alice", "newuser1", "654321", "654321", "ab.com", "电子邮箱格式不正确" },
                 new[] { "测试者", "newuser1", "654321", "654321", "a@b.com", "姓名已存在。" },
-                new[] { "Alice", "tester01", "654321", "654321", "a@b.com", "出入证号已存在。" },
+                new[] { "Mari", "tester01", "654321", "654321", "a@b.com", "出入证号已存在。" },
             };
             foreach (string[] c in cases)
             {
