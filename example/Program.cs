@@ -113,13 +113,17 @@ public static class GameScene
         // Warehouse: one tab mark for each equipment type (1 to 5).
         warehouse.TrfBtnSelectedArray = Kids<Transform>(warehouse, Names("BtnSelected", 1, 5));
 
-        // Battle: one effect manager shared by the actors; hit effects are hidden templates that end themselves;
-        // the result panel sits on the settlement button.
+        // Battle: one effect manager shared by the actors; hit effects are hidden templates whose clips (0.5 s) end
+        // them with EfficeScript.End; the result panel sits on the settlement button.
         EfficManager effic = battle.EfficManager = Add<EfficManager>(battle, "EfficManager");
         effic.Fire = Add<EfficeScript>(effic, "Fire", false).gameObject;
         effic.Block = Add<EfficeScript>(effic, "Block", false).gameObject;
         effic.Da = Add<EfficeScript>(effic, "Da", false).gameObject;
         effic.Zhan = Add<EfficeScript>(effic, "Zhan", false).gameObject;
+        foreach (GameObject hit in new[] { effic.Fire, effic.Block, effic.Da, effic.Zhan })
+        {
+            hit.AddComponent<Animator>().SetClip(hit.name, 0.5f, "End");
+        }
         effic.Servitor = Obj(effic, "Servitor", false);
         battle.BattleActorItem = Add<BattleActorItem>(battle, "BattleActorItem", false);
         battle.BattleActorItem.EfficManager = effic;

@@ -370,7 +370,7 @@ public class AdventureTests
         Assert.Equal("辛苦了，这是报酬。", p.GM.DialogPopWinController.TextDialog.text);
     }
 
-    /// <summary>Jobs 21, 22: each kind of entry shown; hit effects placed, played, ended; speed saved; a loss → stages.</summary>
+    /// <summary>Jobs 21, 22: each kind of entry shown; hit effects placed, played, ended by their clips (hidden, then removed); speed saved; a loss → stages.</summary>
     [Fact]
     public void ReplayShowsEveryEntryWithItsEffects()
     {
@@ -378,8 +378,23 @@ public class AdventureTests
         BattleController b = Play(p);
         List<BattleActorItem> actors = Kids<BattleActorItem>(b.Actors);
         HashSet<string> seen = new HashSet<string>();
+        Dictionary<EfficeScript, Vector3> shown = new Dictionary<EfficeScript, Vector3>();
+        HashSet<EfficeScript> hidden = new HashSet<EfficeScript>();
+        Transform effects = b.EfficManager.transform;
         p.WaitFor(() =>
         {
+            foreach (EfficeScript e in Enumerable.Range(0, effects.childCount).Select(i => effects.GetChild(i).GetComponent<EfficeScript>())
+                .Where(e => e != null && e.name.EndsWith("(Clone)")))
+            {
+                if (e.gameObject.activeSelf)
+                {
+                    shown.TryAdd(e, e.transform.position);
+                }
+                else
+                {
+                    hidden.Add(e);
+                }
+            }
             for (int i = 0; i < actors.Count; i++)
             {
                 foreach (Transform t in Kids<Transform>(actors[i].canvas).Where(t => t.name.EndsWith("(Clone)")))
@@ -395,13 +410,10 @@ public class AdventureTests
         Assert.Equal("SATH000201battle_n_1battle_n_20302", actors[1].SpellName.text + actors[1].ActorImage.sprite.name + b.N1.sprite.name + b.N2.sprite.name
             + b.P1.text + b.P2.text);
         p.WaitFor(() => actors[3].canvas.GetComponent<CanvasGroup>().alpha == 0);
-        Func<string, List<EfficeScript>> made = n => Kids<EfficeScript>(b.EfficManager).Where(e => e.name == n + "(Clone)").ToList();
-        Assert.Equal(new[] { 1, 2, 1, 2 }, new[] { "Zhan", "Da", "Block", "Fire" }.Select(n => made(n).Count(e => e.GetComponent<Animator>().state == n)));
-        EfficeScript zhan = made("Zhan")[0];
-        Assert.Equal(actors[2].transform.position + new Vector3(0, -0.2f, -0.1f), zhan.transform.position);
-        p.Do("call " + Num(p, zhan) + " EfficeScript.End x");
-        Assert.False(zhan.gameObject.activeSelf || zhan == null);
-        p.WaitFor(() => zhan == null);
+        p.WaitFor(() => shown.Keys.All(e => e == null));
+        Assert.Equal(new[] { 1, 2, 1, 2 }, new[] { "Zhan", "Da", "Block", "Fire" }.Select(n => shown.Keys.Count(e => e.name == n + "(Clone)")));
+        Assert.True(hidden.SetEquals(shown.Keys));
+        Assert.Equal(actors[2].transform.position + new Vector3(0, -0.2f, -0.1f), shown.First(e => e.Key.name == "Zhan(Clone)").Value);
         Assert.Equal("lose+0x2", Result(b));
         Func<string> speed = () => b.RunSpeed.activeSelf + b.SpeedImage.sprite.name + PlayerPrefs.GetInt("gameSpeed") + Time.timeScale;
         p.Do("click BattleScene/RunSeepdButton", "click BattleScene/RunSpeed/AddButton");

@@ -190,14 +190,51 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No animation clips exist here: Play only records the state asked for.</summary>
+    /// <summary>
+    /// No animation clips exist here: the scene sets what a state's clip would carry (SetClip: its length and the method
+    /// of its end event). Play records the state; once its length has passed in game time, the end event's method is
+    /// sent to the object's components with the state's name, as an animation event is.
+    /// </summary>
     public class Animator : Behaviour
     {
+        private readonly Dictionary<string, KeyValuePair<float, string>> clips = new Dictionary<string, KeyValuePair<float, string>>();
+        private float playedAt;
+        private bool playing;
+
         public string state { get; private set; }
+
+        public void SetClip(string stateName, float length, string endEvent)
+        {
+            clips[stateName] = new KeyValuePair<float, string>(length, endEvent);
+        }
 
         public void Play(string stateName)
         {
             state = stateName;
+            playedAt = Time.time;
+            playing = true;
+        }
+
+        private void Update()
+        {
+            if (!playing || !clips.TryGetValue(state, out KeyValuePair<float, string> clip) || Time.time - playedAt < clip.Key)
+            {
+                return;
+            }
+            playing = false;
+            foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+            {
+                System.Reflection.MethodInfo method = mb.GetType().GetMethod(clip.Value, System.Reflection.BindingFlags.Instance
+                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
+                try
+                {
+                    method?.Invoke(mb, System.Reflection.BindingFlags.DoNotWrapExceptions, null, new object[] { state }, null);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
     }
 
