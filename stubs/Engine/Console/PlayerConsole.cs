@@ -219,11 +219,11 @@ namespace UnityEngine
                 }
                 if (c is Text text)
                 {
-                    s += " text=\"" + Short(text.text) + "\"";
+                    s += " text=\"" + OneLine(text.text) + "\"";
                 }
                 if (c is InputField input)
                 {
-                    s += " input=\"" + Short(input.text) + "\"";
+                    s += " input=\"" + OneLine(input.text) + "\"";
                 }
                 if (c is Toggle toggle)
                 {
@@ -250,14 +250,21 @@ namespace UnityEngine
                 {
                     s += " sprite=" + sr.sprite.name;
                 }
+                if (c is Graphic graphic && graphic.color != Color.white)
+                {
+                    s += " color=" + graphic.color;
+                }
+                if (c is ParticleSystem particles)
+                {
+                    s += (particles.isPlaying ? " playing" : " stopped") + " at " + particles.transform.position;
+                }
             }
             return s;
         }
 
-        private static string Short(string s)
+        private static string OneLine(string s)
         {
-            s = (s ?? "").Replace("\r", "").Replace("\n", "\\n");
-            return s.Length > 40 ? s.Substring(0, 40) + "…" : s;
+            return (s ?? "").Replace("\r", "").Replace("\n", "\\n");
         }
 
         /// <summary>A number of the latest `show`, a full path, or a unique name or path ending.</summary>
