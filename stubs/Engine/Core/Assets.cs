@@ -1,6 +1,7 @@
 // Part of the engine stand-in (stands in for the game engine's assets, Resources and built-in media components): plain, headless; written from the calls in src/.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -224,11 +225,11 @@ namespace UnityEngine
             playing = false;
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
             {
-                System.Reflection.MethodInfo method = mb.GetType().GetMethod(clip.Value, System.Reflection.BindingFlags.Instance
-                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
+                MethodInfo method = mb.GetType().GetMethod(clip.Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                    null, new[] { typeof(string) }, null);
                 try
                 {
-                    method?.Invoke(mb, System.Reflection.BindingFlags.DoNotWrapExceptions, null, new object[] { state }, null);
+                    method?.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, new object[] { state }, null);
                 }
                 catch (Exception e)
                 {
