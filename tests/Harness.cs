@@ -1,6 +1,7 @@
 // Test helpers: a fresh program per test — the server stand-in in-process on a free port, the example's scene
 // with its persistent data in a new folder, and the player console to drive it.
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -98,11 +99,16 @@ public sealed class Player : IDisposable
         return this;
     }
 
-    /// <summary>Waits until no server call is pending (the wait pop-up has closed).</summary>
+    /// <summary>Waits until no server call is pending: NetFunc runs each as a coroutine of the game manager, and the wait
+    /// pop-up has closed (an earlier call's late close can hide it while a reply is still due).</summary>
     public void Idle()
     {
-        WaitFor(() => !GM.WaitPopwinController.gameObject.activeSelf);
+        WaitFor(() => !GM.WaitPopwinController.gameObject.activeSelf
+            && !((IEnumerable)Running.GetValue(null)).Cast<object>().Any(c => Owner.GetValue(c) == (object)GM));
     }
+
+    private static readonly FieldInfo Running = typeof(EngineLoop).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static);
+    private static readonly FieldInfo Owner = typeof(Coroutine).GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance);
 
     public void Dispose()
     {
