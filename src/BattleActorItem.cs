@@ -145,9 +145,8 @@ public class BattleActorItem : MonoBehaviour
 
     public void Jump()
     {
-        // The target uses the player-side x formula with z fixed at 13, not the row-based depth
-        // set in init.
-        Vector3 va =new Vector3((this.BattleActor.mappointx - 3) * 1.3f,(this.BattleActor.mappointy - 2) * 0.9f + 0.3f,13);
+        // The target uses the player-side x formula and the row-based depth set in init.
+        Vector3 va =new Vector3((this.BattleActor.mappointx - 3) * 1.3f,(this.BattleActor.mappointy - 2) * 0.9f + 0.3f,13 + this.BattleActor.mappointy*0.1f);
         transform.DOJump(va , 1.5f, 1, .5f);
     }
 
@@ -299,8 +298,7 @@ public class BattleActorItem : MonoBehaviour
                 rectTransform2.anchoredPosition3D = pos;
                 text.transform.DOLocalMoveY(screenPos.y, 0.5f).onComplete = () =>
                 {
-                    // Only the Text component is destroyed here. Its GameObject remains.
-                    Destroy(text);
+                    Destroy(text.gameObject);
                 }; 
             }
             addHp(hp);

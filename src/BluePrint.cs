@@ -44,9 +44,8 @@ public class BluePrint
 
 		string needEquipmentsStr = (string)jsonData["needequipments"];
 		bluePrint.needequipments = new List<NeedEquipment> ();
-		// Every segment must contain a comma followed by an integer. An empty string still yields
-		// one segment, and reading its count throws.
-		string[] needEquipments = needEquipmentsStr.Split ('|');
+		// Every segment must contain a comma followed by an integer. An empty string needs nothing.
+		string[] needEquipments = needEquipmentsStr.Split (new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 		for (int i = 0; i < needEquipments.Length; i++) {
 			NeedEquipment needEquipment = new NeedEquipment ();
 			string[] equipments = needEquipments [i].Split (',');

@@ -28,13 +28,15 @@ internal static class DES
             byte[] rgbKey = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
             byte[] rgbIV = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
             byte[] inputByteArray = Encoding.UTF8.GetBytes(encryptString);
-            DESCryptoServiceProvider dCSP = new DESCryptoServiceProvider();
-            MemoryStream mStream = new MemoryStream();
+            using (DESCryptoServiceProvider dCSP = new DESCryptoServiceProvider())
+            using (MemoryStream mStream = new MemoryStream())
             // The key is the first 8 UTF-8 bytes of encryptKey, and the IV is keyIV.
-            CryptoStream cStream = new CryptoStream(mStream, dCSP.CreateEncryptor(rgbKey, keyIV), CryptoStreamMode.Write);
-            cStream.Write(inputByteArray, 0, inputByteArray.Length);
-            cStream.FlushFinalBlock();
-            return byteToHexStr(mStream.ToArray());
+            using (CryptoStream cStream = new CryptoStream(mStream, dCSP.CreateEncryptor(rgbKey, keyIV), CryptoStreamMode.Write))
+            {
+                cStream.Write(inputByteArray, 0, inputByteArray.Length);
+                cStream.FlushFinalBlock();
+                return byteToHexStr(mStream.ToArray());
+            }
         }
         catch
         {
@@ -129,11 +131,11 @@ internal static class DES
 		MD5 md5 = MD5.Create(); //实例化一个md5对像
 		// 加密后是一个字节类型的数组，这里要注意编码UTF8/Unicode等的选择　
 		byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(cl));
-		// "X" has no padding, so 0x0A gives "A". The result is 32 characters or fewer.
+		// "X2" pads each byte to two digits, so 0x0A gives "0A" and the result is 32 characters.
 		for (int i = 0; i < s.Length; i++)
 		{
 			// 将得到的字节使用十六进制类型格式，格式后的字符是大写字符 
-			pwd = pwd + s[i].ToString("X");
+			pwd = pwd + s[i].ToString("X2");
 
 		}
 		return pwd;

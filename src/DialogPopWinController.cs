@@ -58,8 +58,10 @@ public class DialogPopWinController : MonoBehaviour
             this.OnConfirm = onconfirm;
 
         dialogIndex = 0;
+        lastClickTime = 0;
 
         this.transform.gameObject.SetActive(true);
+        this.transform.GetComponent<CanvasGroup>().DOKill();
         this.transform.GetComponent<CanvasGroup>().DOFade(1, 0.1f);
 
         OnActionButtonClick();
@@ -179,12 +181,14 @@ public class DialogPopWinController : MonoBehaviour
 
     /// <summary>
     /// Skip also goes through here, so OnConfirm runs whether the dialogue was skipped or read to
-    /// the end. The callback runs before the fade-out begins.
+    /// the end, once. The callback runs before the fade-out begins.
     /// </summary>
     private void closed()
     {
-        if (this.OnConfirm != null)
-            OnConfirm();
+        Action onConfirm = this.OnConfirm;
+        this.OnConfirm = null;
+        if (onConfirm != null)
+            onConfirm();
 
         this.transform.GetComponent<CanvasGroup>().DOFade(0, 0.3f).OnComplete(() =>
         {

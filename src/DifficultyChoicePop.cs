@@ -145,7 +145,7 @@ public class DifficultyChoicePop : MonoBehaviour
         {
             UserActor userActor = new UserActor();
             userActor.userCardData = PlayerData.Instance.getUserCardDataById(MapSelectController.Instance.MapCharIdList[i]);
-            if (data.notcardids.Length > 0 && data.notcardids.IndexOf(userActor.userCardData.cardId) != -1)
+            if (data.notcardids.Length > 0 && System.Array.IndexOf(data.notcardids.Split(','), userActor.userCardData.cardId) != -1)
             {
                 GameManager.Instance.ShowSystemPoin(GobleMessage.jueseditujinzhi + data.notcardnames);
                 return;

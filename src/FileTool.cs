@@ -18,10 +18,10 @@ internal class FileTool
 			{
 				_FileInfo.Delete();
 			}
-			Stream _Stream = _FileInfo.Create();
+			using (Stream _Stream = _FileInfo.Create())
+			{
 				_Stream.Write(Buffer, 0, Length);
-			_Stream.Close();
-			_Stream.Dispose();
+			}
 		}
 		catch (System.Exception)
 		{
@@ -95,9 +95,10 @@ internal class FileTool
 			FileInfo _FileInfo2 = new FileInfo(Path);
 			_Stream = _FileInfo2.Create();
 		}
-		_Stream.Write(Buffer, 0, Length);
-		_Stream.Close();
-		_Stream.Dispose();
+		using (_Stream)
+		{
+			_Stream.Write(Buffer, 0, Length);
+		}
 		return Path;
 	}
 

@@ -129,7 +129,7 @@ public class HomeMainController : MonoBehaviour
         .Append(ReectSQX.DOLocalRotate(new Vector3(0f, 0f, -10f), 0.1f))
         .OnComplete(new DG.Tweening.TweenCallback(() =>
         {
-            ReectSQX.localRotation = new Quaternion(0, 0, 0, 0);
+            ReectSQX.localRotation = Quaternion.identity;
             if (lastFengnaTime != 0 && Time.realtimeSinceStartup - lastFengnaTime < 300)
             {
                 GameManager.Instance.ShowSystemPoin(GobleMessage.home_sqx_null);

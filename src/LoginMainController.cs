@@ -13,8 +13,10 @@ public class LoginMainController : MonoBehaviour
     public GameObject DebugObject;
     public Toggle TestServerCheck;
     int sp;
+    bool mainServer;
 
     void Awake() {
+        mainServer = GameManager.Instance.MainServer;
         this.VersoinText.text = GameManager.Instance.GAME_VERSION;
         BtnLogin.onClick.AddListener(OnBtnLoginClick);
         BtnReg.onClick.AddListener(OnBtnRegClick);
@@ -59,6 +61,11 @@ public class LoginMainController : MonoBehaviour
         {
             GameManager.Instance.TestServer = true;
             GameManager.Instance.MainServer = false;
+        }
+        else
+        {
+            GameManager.Instance.TestServer = false;
+            GameManager.Instance.MainServer = mainServer;
         }
         Debug.Log(TestServerCheck.isOn);
         LoginCommand.Instance.Execute(username, password, new NetCallBackAction(LoginCallBack));

@@ -68,5 +68,9 @@ public class MapCharInfoPanel : MonoBehaviour
             else
                 ImageAid.gameObject.SetActive(false);
         }
+        else
+        {
+            ImageAid.gameObject.SetActive(true);
+        }
     }
 }

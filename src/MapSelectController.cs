@@ -75,7 +75,7 @@ public class MapSelectController : MonoBehaviour {
         data.mapDatas.Sort((MapData info1, MapData info2) =>
         {
             if (info1.orderid < info2.orderid) return -1;
-            else return 1;
+            else return info1.orderid > info2.orderid ? 1 : 0;
         });
         //2.检查是否解锁了
         for (int i = 0; i < data.mapDatas.Count; i++) {
@@ -140,7 +140,7 @@ public class MapSelectController : MonoBehaviour {
             userGroup.actorList.Sort((UserActor actor1, UserActor actor2) =>
             {
                 if (actor1.tag < actor2.tag) return -1;
-                else return 1;
+                else return actor1.tag > actor2.tag ? 1 : 0;
             });
 
             for (int i = 0; i < userGroup.actorList.Count; i++) {
@@ -179,9 +179,9 @@ public class MapSelectController : MonoBehaviour {
     private void onSelect(UserCardData userCardData) {
         //已经上阵了
         if (MapCharIdList.Contains(userCardData.cardId)) {
-            // Selecting a card that is already placed swaps it with the tapped slot. This needs
-            // the tapped slot to hold a card, because curdata is looked up from
-            // MapCharIdList[CurrIndex].
+            // Selecting a card that is already placed swaps it with the tapped slot. An empty
+            // slot stands for the last placed card, since the placed cards fill the first slots.
+            if (CurrIndex >= MapCharIdList.Count) CurrIndex = MapCharIdList.Count - 1;
             int index = MapCharIdList.IndexOf(userCardData.cardId);
             var curdata = PlayerData.Instance.getUserCardDataById(MapCharIdList[CurrIndex]);
 

@@ -495,7 +495,7 @@ public class PlayerData
 
     /// <summary>
     /// Quests are added in three passes: completed ones, then accepted but not completed ones, then
-    /// those whose acceptflag is not 1. Add throws if one quest id is added twice.
+    /// the other ones not completed. Add throws if one quest id is added twice.
     /// </summary>
     public void updateUserQuests(JsonData userUserQuests)
     {
@@ -522,7 +522,7 @@ public class PlayerData
         }
         foreach (UserQuests uq in list)
         {
-            if (uq.acceptflag != 1)
+            if (uq.acceptflag != 1 && !uq.complete)
             {
                 this.UserQuestsDictionary.Add(uq.questsid, uq);
             }

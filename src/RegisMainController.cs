@@ -40,7 +40,7 @@ public class RegisMainController : MonoBehaviour
             GameManager.Instance.SureOptionPopwinController.OpenView("出入口令不一致");
             return;
         }
-        if (!Regex.IsMatch(email, @"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*"))
+        if (!Regex.IsMatch(email, @"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$"))
         {
             GameManager.Instance.SureOptionPopwinController.OpenView("电子邮箱格式不正确");
             return;
@@ -67,27 +67,27 @@ public class RegisMainController : MonoBehaviour
         {
             GameManager.Instance.SureOptionPopwinController.OpenView(GobleMessage.regis_over);
         }
-        if(code == "211")
+        else if(code == "211")
         {
             GameManager.Instance.SureOptionPopwinController.OpenView(GobleMessage.regis_gamename_tips);
         }
-        if (code == "221")
+        else if (code == "221")
         {
             GameManager.Instance.SureOptionPopwinController.OpenView(GobleMessage.regis_username_tips);
         }
-        if (code == "231")
+        else if (code == "231")
         {
             GameManager.Instance.SureOptionPopwinController.OpenView(GobleMessage.regis_password_tips);
         }
-        if (code == "212")
+        else if (code == "212")
         {
             GameManager.Instance.SureOptionPopwinController.OpenView(GobleMessage.regis_gamename_repeat);
         }
-        if (code == "222")
+        else if (code == "222")
         {
             GameManager.Instance.SureOptionPopwinController.OpenView(GobleMessage.regis_username_repeat);
         }
-        if(code == "1"){
+        else if(code == "1"){
             GameManager.Instance.SureOptionPopwinController.OpenView("注册成功！", ()=>{
                 GameManager.Instance.LoadScene("LoginScene");
             });

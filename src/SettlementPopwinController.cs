@@ -64,8 +64,10 @@ public class SettlementPopwinController : MonoBehaviour
         Resources = false;
         CharIndex = 0;
         EquipmentIndex = 0;
+        lastClickTime = 0;
 
         this.transform.gameObject.SetActive(true);
+        this.transform.GetComponent<CanvasGroup>().DOKill();
         this.transform.GetComponent<CanvasGroup>().DOFade(1, 0.3f);
 
         // Removing the listener before adding it keeps repeated opens from stacking handlers.

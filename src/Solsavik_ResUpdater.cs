@@ -108,11 +108,13 @@ internal class Solsavik_ResUpdater
         //第二步 从服务器下载资源对比版本文件
         UpdateStep = 2;
         mDownloader.DownloadFile(resfilelisturl, (www) => {
-            ServerResinfoTxt = www.text;
+            ServerResinfoTxt = www.error == null ? www.text : null;
             UpdateStep = 3;
         });
         //等待第二步 执行下载操作
         yield return new WaitUntil(() => UpdateStep == 3);
+        if (ServerResinfoTxt == null)
+            yield break;
         FileTool.SaveStringToFile(m_Path + LocalResInfoFileName, ServerResinfoTxt);
         ServerResInfotDic = ReadResInfoStr(ServerResinfoTxt);
         yield return 0;
@@ -132,13 +134,14 @@ internal class Solsavik_ResUpdater
             if (www.error != null)
             {
                 Debug.LogError(www.error + " 文件名:" + DownLoadList[i].Name);
+                yield break;
             }
             if (www.isDone)
             {
                 FileTool.SaveFile(m_Path, DownLoadList[i].Name, www.bytes, www.bytes.Length);
             }
             //更新进度条回调
-            MainResProgress = MainResProgressElu * (float)i;
+            MainResProgress = MainResProgressElu * (float)(i + 1);
             updataProgress(MainResProgress);
         }
         Debug.Log("数据下载完成！");

@@ -25,6 +25,7 @@ public class WaitPopwinController : MonoBehaviour
     public void OpenView()
     {
         this.transform.gameObject.SetActive(true);
+        this.transform.GetComponent<CanvasGroup>().DOKill();
         myTween=this.transform.GetComponent<CanvasGroup>().DOFade(1, 0.3f);
     }
 

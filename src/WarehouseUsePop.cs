@@ -288,7 +288,7 @@ public class WarehouseUsePop : MonoBehaviour
         this.userCardData = userCardData;
         // An empty cardids list lets any character receive the item. Otherwise the chosen card
         // must be in it.
-        if(userEquipment.equipmentData.cardids.Length > 0 && userEquipment.equipmentData.cardids.IndexOf(userCardData.cardId) == -1)
+        if(userEquipment.equipmentData.cardids.Length > 0 && System.Array.IndexOf(userEquipment.equipmentData.cardids.Split(','), userCardData.cardId) == -1)
         {
             GameManager.Instance.ShowSystemPoin(string.Format(GobleMessage.not_gift,userEquipment.equipmentData.cardnames));
             return;

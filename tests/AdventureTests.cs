@@ -247,6 +247,8 @@ public class AdventureTests
         MapSelectController sel = ToMapSelect(p);
         Pick(p, 1, "ATH0003");
         Assert.Equal("ATH0001,ATH0003,2,53,4,20", Totals(sel));
+        Pick(p, 4, "ATH0001");
+        Assert.Equal("ATH0003,ATH0001,2,53,4,20", Totals(sel));
         Pick(p, 0, "ATH0003");
         Assert.Equal("ATH0003,ATH0001,2,53,4,20", Totals(sel));
         p.Do("call MapSelectController.OnBtnPanelClick 0");

@@ -232,6 +232,12 @@ public class EconomyTests
             Assert.Equal(new[] { "7/3", "3/2" }, Needs(Rows(d)[0]));
             Assert.Equal(new[] { "3/2" }, Needs(Rows(d)[1]));
             p.Do("wait 0.4", "click SettlementPopwinController/ActionButton");
+            // Developed again while it fades out: it shows the new item, and one click closes it.
+            p.Do("click " + Nr(p, "BtnDevelop"));
+            p.Idle();
+            Assert.True(s.gameObject.activeSelf);
+            Assert.Equal(2, Count("10002"));
+            p.Do("wait 0.4", "click SettlementPopwinController/ActionButton");
             p.WaitFor(() => !s.gameObject.activeSelf);
         }
     }

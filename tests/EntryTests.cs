@@ -71,6 +71,22 @@ public class EntryTests
             }
             Assert.Equal(server.Game.T.Served("Card"), File.ReadAllBytes(Path.Combine(dir, "Card")));
         }
+        // A list that fails, then a table that fails: the saved copies stay and the start goes no further.
+        string info = File.ReadAllText(Path.Combine(dir, "ResInfo"));
+        HttpListener list;
+        foreach (string url in new[] { "http://localhost:1/DownLoadList.txt", Answering("Card,http://localhost:1/Card,X,1#", out list) })
+        {
+            using (Player p = new Player(server, dir))
+            {
+                p.GM.RES_LIST_URL = url;
+                p.WaitFor(() => Time.time > 4);
+                Assert.Equal("PreLoading", p.Screen);
+            }
+            Assert.Equal(info, File.ReadAllText(Path.Combine(dir, "ResInfo")));
+            info = "Card,http://localhost:1/Card,X,1#";
+        }
+        list.Close();
+        Assert.Equal(server.Game.T.Served("Card"), File.ReadAllBytes(Path.Combine(dir, "Card")));
     }
 
     /// <summary>Job 2: typed user and password, the login button, then home with the top bar filled.</summary>
@@ -85,6 +101,11 @@ public class EntryTests
             Assert.Contains("HomeTopController/Gold [Text] text=\"3000\"", shown);
             Assert.Contains("HomeTopController/Level [Text] text=\"1\"", shown);
             Assert.DoesNotContain("LoginScene", shown);
+            // A call that starts while the last one's wait pop-up fades out keeps it shown.
+            p.GM.WaitPopwinController.CloseView();
+            p.GM.WaitPopwinController.OpenView();
+            p.Do("wait 0.5");
+            Assert.True(p.GM.WaitPopwinController.gameObject.activeSelf);
         }
     }
 
@@ -152,6 +173,12 @@ public class EntryTests
             p.Do("call LoginMainController.DebugClick 0", "call LoginMainController.DebugClick 1", "call LoginMainController.DebugClick 2");
             Assert.True(panel.activeSelf);
             Assert.Contains("LoginScene/DebugObject/TestServerCheck [Toggle] toggle=off", p.Do("show"));
+            // The test server is used while ticked, and no longer once unticked.
+            p.Do("type LoginScene/Username tester01", "type LoginScene/Password 123456");
+            p.Do("click LoginScene/DebugObject/TestServerCheck", "click LoginScene/BtnLogin");
+            Assert.True(p.GM.TestServer);
+            p.Do("click LoginScene/DebugObject/TestServerCheck", "click LoginScene/BtnLogin");
+            Assert.False(p.GM.TestServer);
         }
     }
 
@@ -255,6 +282,10 @@ public class EntryTests
             p.Do("click DialogPopWinController/SkipButton");
             Assert.Equal(1, PlayerPrefs.GetInt("firstLogin", 0));
             Assert.Equal("你就是新来的人吗？", d.TextDialog.text);
+            // A second skip while it fades out does not run the follow-up again.
+            PlayerPrefs.SetInt("firstLogin", 0);
+            p.Do("click DialogPopWinController/SkipButton");
+            Assert.Equal(0, PlayerPrefs.GetInt("firstLogin", 0));
             p.WaitFor(() => !d.gameObject.activeSelf);
         }
     }

@@ -22,6 +22,7 @@ public class RulesTests
             Assert.Equal("u=tester01&v=1.0.0", Encoding.UTF8.GetString(plain));
         }
         Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", "abc".Sha1());
+        Assert.Equal("900150983CD24FB0D6963F7D28E17F72", DES.MD5Encrypt32("abc"));
     }
 
     /// <summary>A saved table is base64 of gzip; UnZip gives the text back and refuses anything else.</summary>
@@ -37,7 +38,7 @@ public class RulesTests
         Assert.ThrowsAny<Exception>(() => FileTool.UnZip("not base64!"));
     }
 
-    /// <summary>Table rows: a banquet's time text and a blueprint's need list.</summary>
+    /// <summary>Table rows: a banquet's time text and a blueprint's need list; the player's quest list.</summary>
     [Fact]
     public void TableRowsParse()
     {
@@ -48,6 +49,12 @@ public class RulesTests
             + "\"typename\":\"t\",\"typelevel\":\"1\",\"gold\":\"10\",\"developtype\":\"0\",\"needequipments\":\"e1,2|e7,1\"}"));
         Assert.Equal("t", print.type_name);
         Assert.Equal(new[] { "e1:2", "e7:1" }, print.needequipments.ConvertAll(n => n.equipmentid + ":" + n.count).ToArray());
+        print = BluePrint.createByJson(JsonMapper.ToObject("{\"blueprintid\":\"2\",\"name\":\"n\",\"type\":\"3\","
+            + "\"typename\":\"t\",\"typelevel\":\"1\",\"gold\":\"10\",\"developtype\":\"0\",\"needequipments\":\"\"}"));
+        Assert.Empty(print.needequipments);
+        // A quest handed in without being accepted is listed once.
+        PlayerData.Instance.updateUserQuests(JsonMapper.ToObject("[{\"questsid\":\"1001\",\"acceptflag\":\"0\",\"accept\":false,\"complete\":true}]"));
+        Assert.True(PlayerData.Instance.getUserQuest("1001").complete);
     }
 
     /// <summary>The downloaded tables resolve every id that a skin or the player's cards name; teams round-trip.</summary>
