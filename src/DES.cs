@@ -28,9 +28,9 @@ internal static class DES
             byte[] rgbKey = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
             byte[] rgbIV = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
             byte[] inputByteArray = Encoding.UTF8.GetBytes(encryptString);
+            // The key is the first 8 UTF-8 bytes of encryptKey, and the IV is keyIV.
             using (DESCryptoServiceProvider dCSP = new DESCryptoServiceProvider())
             using (MemoryStream mStream = new MemoryStream())
-            // The key is the first 8 UTF-8 bytes of encryptKey, and the IV is keyIV.
             using (CryptoStream cStream = new CryptoStream(mStream, dCSP.CreateEncryptor(rgbKey, keyIV), CryptoStreamMode.Write))
             {
                 cStream.Write(inputByteArray, 0, inputByteArray.Length);

@@ -48,7 +48,7 @@ public class EntryTests
         return "http://localhost:" + port + "/TouHouServer/";
     }
 
-    /// <summary>Job 1: a second start downloads only the table whose MD5 no longer matches, and opens login after 3 s.</summary>
+    /// <summary>Job 1: a second start downloads only the table whose MD5 no longer matches, and opens login after 3 s; a failed download keeps the saved copies.</summary>
     [Fact]
     public void SecondStartDownloadsOnlyChangedTables()
     {
