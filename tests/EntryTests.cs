@@ -72,9 +72,9 @@ public class EntryTests
             Assert.Equal(server.Game.T.Served("Card"), File.ReadAllBytes(Path.Combine(dir, "Card")));
         }
         // A list that fails, then a table that fails: the saved copies stay and the start goes no further.
-        string info = File.ReadAllText(Path.Combine(dir, "ResInfo"));
+        string info = File.ReadAllText(Path.Combine(dir, "ResInfo")), failingCard = "Card,http://localhost:1/Card,X,1#";
         HttpListener list;
-        foreach (string url in new[] { "http://localhost:1/DownLoadList.txt", Answering("Card,http://localhost:1/Card,X,1#", out list) })
+        foreach (string url in new[] { "http://localhost:1/DownLoadList.txt", Answering(failingCard, out list) })
         {
             using (Player p = new Player(server, dir))
             {
@@ -83,7 +83,7 @@ public class EntryTests
                 Assert.Equal("PreLoading", p.Screen);
             }
             Assert.Equal(info, File.ReadAllText(Path.Combine(dir, "ResInfo")));
-            info = "Card,http://localhost:1/Card,X,1#";
+            info = failingCard;
         }
         list.Close();
         Assert.Equal(server.Game.T.Served("Card"), File.ReadAllBytes(Path.Combine(dir, "Card")));
