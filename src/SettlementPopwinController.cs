@@ -38,8 +38,8 @@ public class SettlementPopwinController : MonoBehaviour
 
     private bool Resources;
 
-    private int CharIndex;
     private int EquipmentIndex;
+    private int CharIndex;
     
 
     private Action OnConfirm;
@@ -62,8 +62,8 @@ public class SettlementPopwinController : MonoBehaviour
             this.OnConfirm = onconfirm;
 
         Resources = false;
-        CharIndex = 0;
         EquipmentIndex = 0;
+        CharIndex = 0;
         lastClickTime = 0;
 
         this.transform.gameObject.SetActive(true);
@@ -107,7 +107,7 @@ public class SettlementPopwinController : MonoBehaviour
             settlement.faith = 0;
             settlement.food = 0;
         }
-        else if (settlement.userEquipments.Count > CharIndex)
+        else if (settlement.userEquipments.Count > EquipmentIndex)
         {
 
 
@@ -115,7 +115,7 @@ public class SettlementPopwinController : MonoBehaviour
 
             GameManager.Instance.SoundManage.playEffect("DevelopSuccess");
             //装备
-            UserEquipment userEquipment = settlement.userEquipments[CharIndex];
+            UserEquipment userEquipment = settlement.userEquipments[EquipmentIndex];
             EquipmentImage.sprite = ResourcesManager.Instance.getSprite("equipment/",userEquipment.equipmentid);
             EquipmentImage.SetNativeSize();
 
@@ -129,19 +129,19 @@ public class SettlementPopwinController : MonoBehaviour
                 EquipmentCount.text = string.Empty;
             }
 
-            CharIndex++;
+            EquipmentIndex++;
             ResourcesObject.SetActive(false);
             EquipmentObject.SetActive(true);
             CharObject.SetActive(false);
 
 
         }
-        else if (settlement.userCardDatas.Count > EquipmentIndex)
+        else if (settlement.userCardDatas.Count > CharIndex)
         {
 
             GameManager.Instance.SoundManage.playEffect("BanquetSuccess");
             //角色
-            UserCardData userCardData = settlement.userCardDatas[EquipmentIndex];
+            UserCardData userCardData = settlement.userCardDatas[CharIndex];
             CardSkin skin = userCardData.addskin;
 
             CharImage.sprite = ResourcesManager.Instance.getSprite("char/charimg/", skin.skinid);
@@ -169,7 +169,7 @@ public class SettlementPopwinController : MonoBehaviour
 
 
 
-            EquipmentIndex++;
+            CharIndex++;
             ResourcesObject.SetActive(false);
             EquipmentObject.SetActive(false);
             CharObject.SetActive(true);
