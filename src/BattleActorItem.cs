@@ -85,18 +85,18 @@ public class BattleActorItem : MonoBehaviour
         // Adding 0 only refreshes the text and fill bar. A fighter that starts at 0 hp or less
         // also runs die() here.
         addHp(0);
-        Vector3 wtsp =Camera.main.WorldToScreenPoint(position);
+        Vector3 screenPoint =Camera.main.WorldToScreenPoint(position);
         Debug.Log("orthographicSize"+Camera.main.orthographicSize);
         Debug.Log("position" + position);
-        Debug.Log("wtsp" + wtsp);
-        RectTransform rp = canvas.GetComponent<RectTransform>();
+        Debug.Log("wtsp" + screenPoint);
+        RectTransform canvasRect = canvas.GetComponent<RectTransform>();
         // This scales screen pixels into canvas units and truncates them to whole numbers. For
-        // example, wtsp.x 960 on a 1920 px screen with a 1024-wide canvas gives 512. The floating
+        // example, screenPoint.x 960 on a 1920 px screen with a 1024-wide canvas gives 512. The floating
         // numbers and buff icons reuse screenPos.
-        screenPos = new Vector3((int)(wtsp.x * rp.rect.width / Screen.width),(float)(int)(wtsp.y * rp.rect.height / Screen.height),wtsp.z);
+        screenPos = new Vector3((int)(screenPoint.x * canvasRect.rect.width / Screen.width),(int)(screenPoint.y * canvasRect.rect.height / Screen.height),screenPoint.z);
         Debug.Log("screenPos" + screenPos);
         // The health bar sits 100 canvas units below the fighter's projected point.
-        Vector3 hudPos = new Vector3(screenPos.x, screenPos.y - 100, wtsp.z);
+        Vector3 hudPos = new Vector3(screenPos.x, screenPos.y - 100, screenPoint.z);
         HUD.anchoredPosition3D = hudPos;
        
         // A summoned fighter starts invisible until summon() enables its sprites.
@@ -146,8 +146,8 @@ public class BattleActorItem : MonoBehaviour
     public void Jump()
     {
         // The target uses the player-side x formula and the row-based depth set in init.
-        Vector3 va =new Vector3((this.BattleActor.mappointx - 3) * 1.3f,(this.BattleActor.mappointy - 2) * 0.9f + 0.3f,13 + this.BattleActor.mappointy*0.1f);
-        transform.DOJump(va , 1.5f, 1, .5f);
+        Vector3 target =new Vector3((this.BattleActor.mappointx - 3) * 1.3f,(this.BattleActor.mappointy - 2) * 0.9f + 0.3f,13 + this.BattleActor.mappointy*0.1f);
+        transform.DOJump(target , 1.5f, 1, .5f);
     }
 
     public void ShowHud()
@@ -184,18 +184,18 @@ public class BattleActorItem : MonoBehaviour
             DOTween.To(() => ActorImage.color, value => ActorImage.color = value,new Color(1,1,1,1) , 0.8f).onComplete = () =>
             {
                 DOTween.To(() => ActorImage.color, value => ActorImage.color = value,new Color(1,1,1,0) , 0.2f);
-            };;
+            };
             
            
             
         
-            RectTransform rectTransform2 = (RectTransform) SpellName.transform;
-            rectTransform2.anchoredPosition3D = new Vector3(512, 500, 0);
+            RectTransform spellNameRect = (RectTransform) SpellName.transform;
+            spellNameRect.anchoredPosition3D = new Vector3(512, 500, 0);
             SpellName.DOFade(1, 0.2F);
-            rectTransform2.DOAnchorPos3D(new Vector3(0, 500, 0), 0.8f).onComplete = () =>
+            spellNameRect.DOAnchorPos3D(new Vector3(0, 500, 0), 0.8f).onComplete = () =>
             {
                 SpellName.DOFade(0, 0.2F);
-            };;;
+            };
         }
         else
         {
@@ -208,23 +208,23 @@ public class BattleActorItem : MonoBehaviour
             DOTween.To(() => ActorImage.color, value => ActorImage.color = value,new Color(1,1,1,1) , 0.8f).onComplete = () =>
             {
                 DOTween.To(() => ActorImage.color, value => ActorImage.color = value,new Color(1,1,1,0) , 0.2f);
-            };;
+            };
             
            
             
         
-            RectTransform rectTransform2 = (RectTransform) SpellName.transform;
+            RectTransform spellNameRect = (RectTransform) SpellName.transform;
             
             // Enemy spell names are right-aligned and drift 72 units right. Player spell names
             // slide in from x 512 to 0.
             SpellName.alignment = TextAnchor.MiddleRight;
 
-            rectTransform2.anchoredPosition3D = new Vector3(512, 500, 0);
+            spellNameRect.anchoredPosition3D = new Vector3(512, 500, 0);
             SpellName.DOFade(1, 0.2F);
-            rectTransform2.DOAnchorPos3D(new Vector3(512+72, 500, 0), 0.8f).onComplete = () =>
+            spellNameRect.DOAnchorPos3D(new Vector3(512+72, 500, 0), 0.8f).onComplete = () =>
             {
                 SpellName.DOFade(0, 0.2F);
-            };;;
+            };
         }
     }
 
@@ -292,10 +292,10 @@ public class BattleActorItem : MonoBehaviour
             if (text != null)
             {
                 text.text = hp.ToString();
-                RectTransform rectTransform2 = (RectTransform) text.transform;
+                RectTransform textRect = (RectTransform) text.transform;
                 text.gameObject.SetActive(true);
                 Vector3 pos = new Vector3(screenPos.x, screenPos.y - 50, screenPos.z);
-                rectTransform2.anchoredPosition3D = pos;
+                textRect.anchoredPosition3D = pos;
                 text.transform.DOLocalMoveY(screenPos.y, 0.5f).onComplete = () =>
                 {
                     Destroy(text.gameObject);
@@ -332,13 +332,13 @@ public class BattleActorItem : MonoBehaviour
         {
             // Other types must carry an integer value, because int.Parse throws otherwise. A zero
             // value shows nothing.
-            int num = int.Parse(battleDataBuffUnattack.value);
-            if (num == 0)
+            int amount = int.Parse(battleDataBuffUnattack.value);
+            if (amount == 0)
             {
                 return;
             }
 
-            if (num < 0)
+            if (amount < 0)
             {
                 increase = false;
             }
@@ -350,8 +350,7 @@ public class BattleActorItem : MonoBehaviour
             return;
         }
 
-        Image image = null;
-        image = Instantiate(BuffName, BuffName.transform.position, BuffName.transform.rotation, BuffName.transform.parent);
+        Image image = Instantiate(BuffName, BuffName.transform.position, BuffName.transform.rotation, BuffName.transform.parent);
 
         if (increase)
         {
@@ -368,13 +367,13 @@ public class BattleActorItem : MonoBehaviour
         {
             image.DOColor(new Color(1, 1, 1, 1), 0.2F);
             
-            RectTransform rectTransform2 = (RectTransform) image.transform;
+            RectTransform imageRect = (RectTransform) image.transform;
            
 
             if (increase)
             {
                 Vector3 pos = new Vector3(screenPos.x, screenPos.y - 50, screenPos.z);
-                rectTransform2.anchoredPosition3D = pos;
+                imageRect.anchoredPosition3D = pos;
                 // Increases rise from 50 below the anchor, and decreases sink 50 from it. Each is
                 // delayed by its stagger and removed after 1 s.
                 image.transform.DOLocalMoveY(screenPos.y, 0.5f).SetDelay(delay); 
@@ -382,7 +381,7 @@ public class BattleActorItem : MonoBehaviour
             else
             {
                 Vector3 pos = new Vector3(screenPos.x, screenPos.y, screenPos.z);
-                rectTransform2.anchoredPosition3D = pos;
+                imageRect.anchoredPosition3D = pos;
                 image.transform.DOLocalMoveY(screenPos.y - 50, 0.5f).SetDelay(delay); 
             }
 
@@ -396,38 +395,36 @@ public class BattleActorItem : MonoBehaviour
         // and a new target continues from the current total.
         float delay = getDelay(0.3f, unactor);
 
-        float a = 0;
+        float offset = 0;
         if (pcActor)
         {
-            a = 0.5f;
+            offset = 0.5f;
         }
         else
         {
-            a = -0.5f;
+            offset = -0.5f;
         }
 
         // Attack types other than 1001, 1002 and 3001 play nothing and never reach attackAfter, so
         // no damage is applied.
         if (battleDataDamageUnattack.attacktype == 1001)
         {
-            transform.DOMoveX(transform.position.x + a, 0.2f).SetDelay(delay).onComplete = () =>
+            transform.DOMoveX(transform.position.x + offset, 0.2f).SetDelay(delay).onComplete = () =>
             {
                 EfficManager.doZhan(unactor.transform.position, pcActor);
                 // The fighter returns to its stored resting x, not the x it had before lunging.
                 transform.DOMoveX(position.x, 0.2f);
                 attackAfter(unactor, battleDataDamageUnattack);
             };
-            ;
         }
         else if (battleDataDamageUnattack.attacktype == 1002)
         {
-            transform.DOMoveX(transform.position.x + a, 0.2f).SetDelay(delay).onComplete = () =>
+            transform.DOMoveX(transform.position.x + offset, 0.2f).SetDelay(delay).onComplete = () =>
             {
                 EfficManager.doDa(unactor.transform.position, pcActor);
                 transform.DOMoveX(position.x, 0.2f);
                 attackAfter(unactor, battleDataDamageUnattack);
             };
-            ;
         }
         else if (battleDataDamageUnattack.attacktype == 3001)
         {
@@ -441,7 +438,6 @@ public class BattleActorItem : MonoBehaviour
                     attackAfter(unactor, battleDataDamageUnattack);
                 });
             };
-            ;
         }
     }
 
@@ -474,22 +470,21 @@ public class BattleActorItem : MonoBehaviour
             {
                 text = Instantiate(Miss, Miss.transform.parent);
 
-                float a = 0;
+                float offset = 0;
                 if (pcActor)
                 {
-                    a = 0.5f;
+                    offset = 0.5f;
                 }
                 else
                 {
-                    a = -0.5f;
+                    offset = -0.5f;
                 }
 
                 // The knockback direction is opposite to the lunge sign used in attack().
-                transform.DOMoveX(transform.position.x - a, 0.2f).onComplete = () =>
+                transform.DOMoveX(transform.position.x - offset, 0.2f).onComplete = () =>
                 {
                     transform.DOMoveX(position.x, 0.2f);
                 };
-                ;
                 if (attackType == 1001)
                 {
                     GameManager.Instance.SoundManage.playEffect("SwordSwing");
@@ -590,10 +585,10 @@ public class BattleActorItem : MonoBehaviour
 
         if (text != null)
         {
-            RectTransform rectTransform2 = (RectTransform) text.transform;
+            RectTransform textRect = (RectTransform) text.transform;
             text.gameObject.SetActive(true);
             Vector3 pos = new Vector3(screenPos.x, screenPos.y - 50, screenPos.z);
-            rectTransform2.anchoredPosition3D = pos;
+            textRect.anchoredPosition3D = pos;
             text.transform.DOLocalMoveY(screenPos.y, 0.5f);
             Destroy(text.gameObject, 1);
         }
@@ -618,7 +613,7 @@ public class BattleActorItem : MonoBehaviour
 
         HpText.text = BattleActor.hp + "/" + BattleActor.hpmax;
         // If hpmax is 0, this division yields NaN or infinity.
-        HpImg.DOFillAmount((float) BattleActor.hp / (float) BattleActor.hpmax, 0.5f);
+        HpImg.DOFillAmount((float) BattleActor.hp / BattleActor.hpmax, 0.5f);
     }
 
     void Start()

@@ -53,9 +53,9 @@ public class BattleCommand : NetCallBack, NetCallBackUpdateData
             PlayerData.Instance.updataUserGroup(userGroup);
             PlayerData.Instance.updateUserMap(battleData.userMap);
 
-            int[] exp = userGroup.GetExpend();
+            int[] expend = userGroup.GetExpend();
 
-            PlayerData.Instance.UserResources.AddResources(0, -exp[1],-exp[0]);
+            PlayerData.Instance.UserResources.AddResources(0, -expend[1],-expend[0]);
 
             if (userEquipment != null)
             {

@@ -27,14 +27,14 @@ public class BattleData
 		JsonData playerData = jsonData["player"];
 		battleData.player = new List<BattleActor> ();
 		for (int i = 0; i < playerData.Count; i++) {
-			BattleActor battle = BattleActor.createByJson (playerData [i]);
-			battleData.player.Add (battle);
+			BattleActor battleActor = BattleActor.createByJson (playerData [i]);
+			battleData.player.Add (battleActor);
 		}
 		JsonData enemysData = jsonData["enemys"];
 		battleData.enemys = new List<BattleActor> ();
 		for (int i = 0; i < enemysData.Count; i++) {
-			BattleActor battle = BattleActor.createByJson (enemysData [i]);
-			battleData.enemys.Add (battle);
+			BattleActor battleActor = BattleActor.createByJson (enemysData [i]);
+			battleData.enemys.Add (battleActor);
 		}
 		JsonData battleDataJsonData = jsonData["battleData"];
 		battleData.battleDataList = new List<object> ();

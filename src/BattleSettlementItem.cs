@@ -37,7 +37,7 @@ public class BattleSettlementItem : MonoBehaviour
 
         for (int i = 0; i < Actors.Count; i++)
         {
-            Destroy(Actors[i].gameObject);
+            Destroy(Actors[i]);
         }
         Actors.Clear();
 
@@ -69,9 +69,9 @@ public class BattleSettlementItem : MonoBehaviour
             ActorHead.sprite = ResourcesManager.Instance.getSprite("char/charhead/", userCardData.skinid);
             Name.text = userCardData.baseData.cardname;
             Exp.text = "+" + userCardData.addexp;
-            GameObject Actor = Instantiate(this.Actor, this.Actor.transform.position, this.Actor.transform.rotation, ActorList);
-            Actor.SetActive(true);
-            Actors.Add(Actor);
+            GameObject actor = Instantiate(this.Actor, this.Actor.transform.position, this.Actor.transform.rotation, ActorList);
+            actor.SetActive(true);
+            Actors.Add(actor);
         }
 
         List<UserEquipment> userEquipments = battleResult.settlement.userEquipments;
@@ -79,9 +79,9 @@ public class BattleSettlementItem : MonoBehaviour
         {
             this.Item.sprite = ResourcesManager.Instance.getSprite("equipment/", userEquipment.equipmentid);
             Number.text = "x" + userEquipment.addnumber;
-            Image Item = Instantiate(this.Item, this.Item.transform.position, this.Item.transform.rotation, ItemList);
-            Item.gameObject.SetActive(true);
-            Items.Add(Item);
+            Image item = Instantiate(this.Item, this.Item.transform.position, this.Item.transform.rotation, ItemList);
+            item.gameObject.SetActive(true);
+            Items.Add(item);
         }
     }
 

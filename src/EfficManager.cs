@@ -127,9 +127,7 @@ public class EfficManager : MonoBehaviour
             angle = 360.0F - angle;
         }
 
-        Vector3 rotate = new Vector3(0, 0, angle);
-
-        return rotate;
+        return new Vector3(0, 0, angle);
     }
 
     internal void doBuff(Transform transform, string type, int value)
