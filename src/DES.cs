@@ -26,7 +26,6 @@ internal static class DES
         try
         {
             byte[] rgbKey = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
-            byte[] rgbIV = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
             byte[] inputByteArray = Encoding.UTF8.GetBytes(encryptString);
             // The key is the first 8 UTF-8 bytes of encryptKey, and the IV is keyIV.
             using (DESCryptoServiceProvider dCSP = new DESCryptoServiceProvider())
@@ -114,9 +113,9 @@ internal static class DES
 		MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 		// Bytes 4 to 11 of the hash, formatted "XX-XX-..." and then stripped of dashes, give 16
 		// uppercase characters. Input is encoded with Encoding.Default, not UTF-8.
-		string t2 = BitConverter.ToString(md5.ComputeHash(Encoding.Default.GetBytes(password)), 4, 8);
-		t2 = t2.Replace("-", "");
-		return t2;
+		string hex = BitConverter.ToString(md5.ComputeHash(Encoding.Default.GetBytes(password)), 4, 8);
+		hex = hex.Replace("-", "");
+		return hex;
 	}
 
 	/// <summary>
@@ -126,19 +125,18 @@ internal static class DES
 	/// <returns></returns>
 	public static string MD5Encrypt32(string password)
 	{
-		string cl = password;
-		string pwd = "";
+		string hex = "";
 		MD5 md5 = MD5.Create(); //实例化一个md5对像
 		// 加密后是一个字节类型的数组，这里要注意编码UTF8/Unicode等的选择　
-		byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(cl));
+		byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(password));
 		// "X2" pads each byte to two digits, so 0x0A gives "0A" and the result is 32 characters.
 		for (int i = 0; i < s.Length; i++)
 		{
 			// 将得到的字节使用十六进制类型格式，格式后的字符是大写字符 
-			pwd = pwd + s[i].ToString("X2");
+			hex = hex + s[i].ToString("X2");
 
 		}
-		return pwd;
+		return hex;
 	}
 
 	/// <summary>  
@@ -148,10 +146,9 @@ internal static class DES
 	/// <returns></returns>  
 	public static string MD5Encrypt64(string password)
 	{
-		string cl = password;
 		MD5 md5 = MD5.Create(); //实例化一个md5对像  
 		// 加密后是一个字节类型的数组，这里要注意编码UTF8/Unicode等的选择  
-		byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(cl));
+		byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(password));
 		// A 16-byte hash gives 24 base64 characters ending in "==".
 		return Convert.ToBase64String(s);
 	}

@@ -6,11 +6,11 @@ using System;
 public class DateUtils
 {
     /// <summary>
-    /// Unix 时间戳 bflag 为 true 时单位为秒 否则为毫秒
+    /// Unix 时间戳 inSeconds 为 true 时单位为秒 否则为毫秒
     /// </summary>
-    public static long GetTimeStamp(bool bflag = false)
+    public static long GetTimeStamp(bool inSeconds = false)
     {
         long ms = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        return bflag ? ms / 1000 : ms;
+        return inSeconds ? ms / 1000 : ms;
     }
 }

@@ -92,8 +92,8 @@ internal class FileTool
 		else
 		{
 			_FileInfo.Delete();
-			FileInfo _FileInfo2 = new FileInfo(Path);
-			_Stream = _FileInfo2.Create();
+			FileInfo newFileInfo = new FileInfo(Path);
+			_Stream = newFileInfo.Create();
 		}
 		using (_Stream)
 		{

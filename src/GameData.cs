@@ -40,17 +40,17 @@ public class GameData
 		string gameSavePath = Application.persistentDataPath + "/";
 		// Spell cards must be loaded before skins, because CardSkin.createByJson resolves its
 		// three spell ids through this instance while parsing.
-		string gameSaveMapStr = FileTool.ReadStringFromFile(gameSavePath + "Spell");
-		JsonData gameSaveUserMapJson = JsonMapper.ToObject(gameSaveMapStr);
-		for (int i = 0; i < gameSaveUserMapJson.Count; i++)
+		string spellStr = FileTool.ReadStringFromFile(gameSavePath + "Spell");
+		JsonData spellJson = JsonMapper.ToObject(spellStr);
+		for (int i = 0; i < spellJson.Count; i++)
 		{
-			SpellCard spellCard = SpellCard.createByJson(gameSaveUserMapJson[i]);
+			SpellCard spellCard = SpellCard.createByJson(spellJson[i]);
 			// Dictionary.Add throws on a duplicate key, so ids must be unique within each table.
 			// Calling initGameData a second time on the same instance would also throw.
 			SpellCardDictionary.Add(spellCard.spellid, spellCard);
 		}
-		string banquettr = FileTool.ReadStringFromFile(gameSavePath + "Banquet");
-		JsonData banquetJson = JsonMapper.ToObject(banquettr);
+		string banquetStr = FileTool.ReadStringFromFile(gameSavePath + "Banquet");
+		JsonData banquetJson = JsonMapper.ToObject(banquetStr);
 		for (int i = 0; i < banquetJson.Count; i++)
 		{
 			Banquet banquet = Banquet.createByJson(banquetJson[i]);
@@ -99,14 +99,14 @@ public class GameData
 			MapData mapData = MapData.createByJson(mapJson[i]);
 			if (MapGroupDataDictionary.ContainsKey(mapData.groupid))
 			{
-				MapGroupData mapGroup1 = MapGroupDataDictionary[mapData.groupid];
-				mapGroup1.addMapData(mapData);
+				MapGroupData mapGroup = MapGroupDataDictionary[mapData.groupid];
+				mapGroup.addMapData(mapData);
 			}
 			else
 			{
-				MapGroupData mapGroup2 = MapGroupData.createByJson(mapJson[i]);
-				mapGroup2.addMapData(mapData);
-				MapGroupDataDictionary.Add(mapGroup2.groupid, mapGroup2);
+				MapGroupData mapGroup = MapGroupData.createByJson(mapJson[i]);
+				mapGroup.addMapData(mapData);
+				MapGroupDataDictionary.Add(mapGroup.groupid, mapGroup);
 			}
 			// Every map is also indexed by mapid on its own, so two groups sharing a mapid would
 			// still throw here.
@@ -137,14 +137,14 @@ public class GameData
 			Dialog dialog = Dialog.createByJson(dialogJson[i]);
 			if (DialogGroupDictionary.ContainsKey(dialog.dialogid))
 			{
-				DialogGroup dialogGroup1 = DialogGroupDictionary[dialog.dialogid];
-				dialogGroup1.addDialog(dialog);
+				DialogGroup dialogGroup = DialogGroupDictionary[dialog.dialogid];
+				dialogGroup.addDialog(dialog);
 			}
 			else
 			{
-				DialogGroup dialogGroup2 = new DialogGroup(dialog.dialogid);
-				dialogGroup2.addDialog(dialog);
-				DialogGroupDictionary.Add(dialogGroup2.dialogid, dialogGroup2);
+				DialogGroup dialogGroup = new DialogGroup(dialog.dialogid);
+				dialogGroup.addDialog(dialog);
+				DialogGroupDictionary.Add(dialogGroup.dialogid, dialogGroup);
 			}
 		}
 		Debug.Log("数据加载完成！");
@@ -163,11 +163,11 @@ public class GameData
 		return null;
 	}
 
-	internal Banquet getBanquet(string banquet)
+	internal Banquet getBanquet(string type)
 	{
-		if (BanquetDictionary.ContainsKey(banquet))
+		if (BanquetDictionary.ContainsKey(type))
 		{
-			return BanquetDictionary[banquet];
+			return BanquetDictionary[type];
 		}
 		return null;
 	}

@@ -113,7 +113,6 @@ public class GameManager : MonoBehaviour
         if (sceneName == "RegisScene")
         {
             nowObject = gameObjects[1];
-            RegisMainController c = nowObject.GetComponent<RegisMainController>();
             nowObject.SetActive(true);
         }
 
@@ -172,7 +171,6 @@ public class GameManager : MonoBehaviour
         if (sceneName == "PastureScene")
         {
             nowObject = gameObjects[8];
-            PastureController c = nowObject.GetComponent<PastureController>();
             nowObject.SetActive(true);
             ShowTopRes(1);
         }
@@ -224,8 +222,8 @@ public class GameManager : MonoBehaviour
     {
         // Each notice is a new instance under SystemPoint; worldPositionStays false keeps its UI
         // layout local to that parent.
-        GameObject gameObject = ResourcesManager.Instance.getPrefab(PrefabsName.SystemPoint);
-        GameObject temp = GameObject.Instantiate(gameObject);
+        GameObject prefab = ResourcesManager.Instance.getPrefab(PrefabsName.SystemPoint);
+        GameObject temp = GameObject.Instantiate(prefab);
         SystemPointController systemPointController = temp.GetComponent<SystemPointController>();
         temp.transform.SetParent(SystemPoint.transform, false);
         systemPointController.show(message);

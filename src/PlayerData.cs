@@ -193,13 +193,13 @@ public class PlayerData
         this.newsid = (String)data["newsid"];
         // Resources and quests are parsed before any card data. They do not depend on the
         // dictionaries below.
-        this.userResources = global::UserResources.GetUserResources(userUserResources);
+        this.userResources = UserResources.GetUserResources(userUserResources);
         updateUserQuests(userUserQuests);
-        this.userBanquet = global::UserBanquet.getUserBanquetByJson(userUserBanquet);
+        this.userBanquet = UserBanquet.getUserBanquetByJson(userUserBanquet);
         updateUserMap(userUserMaps);
         for (int i = 0; i < userEquipments.Count; i++)
         {
-            UserEquipment userEquipment = global::UserEquipment.getUserEquipmentByJson(userEquipments[i]);
+            UserEquipment userEquipment = UserEquipment.getUserEquipmentByJson(userEquipments[i]);
             UserEquipmentDictionary.Add(userEquipment.equipmentid, userEquipment);
         }
 
@@ -208,19 +208,19 @@ public class PlayerData
             // The key is cardid followed by equipmentid with no separator. For example, card "12"
             // with equipment "345" is stored under "12345". getUserCardEquipmentById and
             // updataUserCardEquipmentData build the key the same way.
-            UserCardEquipment userCardEquipment = global::UserCardEquipment.getUserEquipmentByJson(userCardEquipments[i]);
+            UserCardEquipment userCardEquipment = UserCardEquipment.getUserEquipmentByJson(userCardEquipments[i]);
             UserCardEquipmentDictionary.Add(userCardEquipment.cardid + userCardEquipment.equipmentid, userCardEquipment);
         }
 
         for (int i = 0; i < userUserCardDatas.Count; i++)
         {
-            UserCardData userCardData = global::UserCardData.getUserCardByJson(userUserCardDatas[i]);
+            UserCardData userCardData = UserCardData.getUserCardByJson(userUserCardDatas[i]);
             UserCardDataDictionary.Add(userCardData.cardId, userCardData);
         }
 
         for (int i = 0; i < userUserGroupLists.Count; i++)
         {
-            UserGroup userGroup = global::UserGroup.getUserGroup(userUserGroupLists[i]);
+            UserGroup userGroup = UserGroup.getUserGroup(userUserGroupLists[i]);
             UserGroupDictionary.Add(userGroup.groupid,userGroup);
         }
 
@@ -306,7 +306,7 @@ public class PlayerData
     public List<UserQuests> getAcceptMainUserQuestList()
     {
 
-        List<UserQuests> qq = new List<UserQuests>();
+        List<UserQuests> mainQuests = new List<UserQuests>();
         foreach (UserQuests uq in UserQuestsDictionary.Values.ToList())
         {
             if (uq.acceptflag == 1)
@@ -316,20 +316,20 @@ public class PlayerData
                 if (uq.quests.type == 1
                     || uq.quests.type == 5)
                 {
-                    qq.Add(uq);
+                    mainQuests.Add(uq);
                 }
             }
         }
 
-        return qq;
+        return mainQuests;
     }
 
 
-    public UserQuests getUserQuest(String userid)
+    public UserQuests getUserQuest(String questsid)
     {
-        if (UserQuestsDictionary.ContainsKey(userid))
+        if (UserQuestsDictionary.ContainsKey(questsid))
         {
-            return UserQuestsDictionary[userid];
+            return UserQuestsDictionary[questsid];
         }
         return null;
     }
@@ -549,29 +549,29 @@ public class Settlement{
     /// </summary>
     internal static Settlement createtByJson(JsonData jsonData)
     {
-        Settlement Settlement = new Settlement();
-        Settlement.userCardDatas = new List<UserCardData>();
-        Settlement.userEquipments = new List<UserEquipment>();
-        Settlement.update = false;
-        Settlement.exp = int.Parse((String)jsonData["exp"]);
-        Settlement.food = int.Parse((String)jsonData["food"]);
-        Settlement.faith = int.Parse((String)jsonData["faith"]);
-        Settlement.gold = int.Parse((String)jsonData["gold"]);
+        Settlement settlement = new Settlement();
+        settlement.userCardDatas = new List<UserCardData>();
+        settlement.userEquipments = new List<UserEquipment>();
+        settlement.update = false;
+        settlement.exp = int.Parse((String)jsonData["exp"]);
+        settlement.food = int.Parse((String)jsonData["food"]);
+        settlement.faith = int.Parse((String)jsonData["faith"]);
+        settlement.gold = int.Parse((String)jsonData["gold"]);
         JsonData userCardDatas = jsonData["userCardDatas"];
         JsonData userEquipments = jsonData["userEquipments"];
 
         for (int i = 0; i < userEquipments.Count; i++)
         {
             UserEquipment userEquipment = UserEquipment.getUserEquipmentByJson(userEquipments[i]);
-            Settlement.userEquipments.Add(userEquipment);
+            settlement.userEquipments.Add(userEquipment);
         }
         for (int i = 0; i < userCardDatas.Count; i++)
         {
             UserCardData userCardData = UserCardData.getUserCardByJson (userCardDatas[i]);
-            Settlement.userCardDatas.Add(userCardData);
+            settlement.userCardDatas.Add(userCardData);
         }
 
-        return Settlement;
+        return settlement;
     }
 }
 
@@ -613,15 +613,15 @@ public class UserGroup
     /// </summary>
     internal int[] GetExpend()
     {
-        int[] exp = new int[2];
+        int[] expend = new int[2];
         for (int i = 0; i < actorList.Count; i++)
         {
             UserCardData userCardData = actorList[i].userCardData;
-            exp[0] += userCardData.skin.use_faith;
-            exp[1] += userCardData.skin.use_food;
+            expend[0] += userCardData.skin.use_faith;
+            expend[1] += userCardData.skin.use_food;
         }
 
-        return exp;
+        return expend;
     }
 
 
@@ -982,8 +982,7 @@ public class UserCardData
     public int c_range()
     {
 
-        int c_range = skin.range;
-        return c_range;
+        return skin.range;
     }
 
 }
@@ -1025,12 +1024,12 @@ public class UserEquipment
     public int countnumber;
     public int addnumber;
 
-    public static UserEquipment getUserEquipmentByJson(JsonData userEquipments)
+    public static UserEquipment getUserEquipmentByJson(JsonData jsonData)
     {
         
-        String equipmentid = (String)userEquipments["equipmentid"];
-        int countnumber = int.Parse((String)userEquipments["countnumber"]);
-        int addnumber = int.Parse((String)userEquipments["addnumber"]);
+        String equipmentid = (String)jsonData["equipmentid"];
+        int countnumber = int.Parse((String)jsonData["countnumber"]);
+        int addnumber = int.Parse((String)jsonData["addnumber"]);
 
         UserEquipment ue = new UserEquipment
         {

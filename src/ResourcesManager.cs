@@ -27,23 +27,20 @@ public class ResourcesManager
     public GameObject getPrefab(string prefabsName)
     {
         // The result is null when no prefab exists at the path or the asset is not a GameObject.
-        GameObject gameObject = Resources.Load("Prefabs/" + prefabsName) as GameObject;
-        return gameObject;
+        return Resources.Load("Prefabs/" + prefabsName) as GameObject;
     }
     public GameObject getCharPrefab(string charid)
     {
-        GameObject gameObject = Resources.Load("char/charpref/" + charid) as GameObject;
-        return gameObject;
+        return Resources.Load("char/charpref/" + charid) as GameObject;
     }
 
     public Sprite getSprite(string type, string name)
     {
         // Types outside the atlas list are loaded as single sprites from type followed by name,
         // e.g. "char/charimg/" + id.
-        if (!altasTypes.Contains<string>(type))
+        if (!altasTypes.Contains(type))
         {
-            Sprite sprite = Resources.Load<Sprite>(type + name);
-            return sprite;
+            return Resources.Load<Sprite>(type + name);
         }
         else
         {

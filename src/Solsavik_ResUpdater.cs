@@ -124,7 +124,7 @@ internal class Solsavik_ResUpdater
         //第四步开始下载
         UpdateStep = 4;
         //主进度条步幅
-        MainResProgressElu = (float)(1.0f / DownLoadList.Count);
+        MainResProgressElu = 1.0f / DownLoadList.Count;
         for (var i = 0; i < DownLoadList.Count; i++)
         {
             WWW www = new WWW(DownLoadList[i].Url);
@@ -141,7 +141,7 @@ internal class Solsavik_ResUpdater
                 FileTool.SaveFile(m_Path, DownLoadList[i].Name, www.bytes, www.bytes.Length);
             }
             //更新进度条回调
-            MainResProgress = MainResProgressElu * (float)(i + 1);
+            MainResProgress = MainResProgressElu * (i + 1);
             updataProgress(MainResProgress);
         }
         Debug.Log("数据下载完成！");
@@ -193,8 +193,8 @@ internal class Solsavik_ResUpdater
         {
             try
             {
-                string tempJson = System.IO.File.ReadAllText(m_Path + LocalResInfoFileName, System.Text.Encoding.UTF8);
-                LocalResInfoDic = ReadResInfoStr(tempJson);
+                string resInfoText = System.IO.File.ReadAllText(m_Path + LocalResInfoFileName, System.Text.Encoding.UTF8);
+                LocalResInfoDic = ReadResInfoStr(resInfoText);
             }
             catch (Exception)
             {
@@ -229,8 +229,8 @@ internal class Solsavik_ResUpdater
                 Debug.Log(ServerResInfotDic[key].Md5);
                 if (LocalResInfoDic[key].Md5.Equals(ServerResInfotDic[key].Md5))
                 {
-                    FileInfo LocalResInfoFile = new FileInfo(m_Path + ServerResInfotDic[key].Name);
-                    if (LocalResInfoFile.Exists)
+                    FileInfo localFile = new FileInfo(m_Path + ServerResInfotDic[key].Name);
+                    if (localFile.Exists)
                     {
                         continue;
                     }

@@ -15,9 +15,9 @@ namespace FenmeVio
         {
             MD5CryptoServiceProvider md5Hasher = new MD5CryptoServiceProvider();
             var hashedBytes = md5Hasher.ComputeHash(Encoding.Default.GetBytes(ConvertString));
-            var tb = BitConverter.ToString(hashedBytes,4,8);
-            tb = tb.Replace("-", "");
-            return tb;
+            var hex = BitConverter.ToString(hashedBytes,4,8);
+            hex = hex.Replace("-", "");
+            return hex;
         }
 
         ///MD5字符串加密

@@ -45,9 +45,9 @@ namespace RenriNix {
         }
 
 
-        public void Inst(MonoBehaviour netFunc)
+        public void Inst(MonoBehaviour netHolder)
         {
-            SetNetHolder(netFunc);
+            SetNetHolder(netHolder);
             IsInit = true;
         }
 
