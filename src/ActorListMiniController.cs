@@ -111,11 +111,11 @@ public class ActorListMiniController : MonoBehaviour
         {
             UserCardData userCardData = userCardDatas[i];
 
-            GameObject gameObject = GameObject.Instantiate(prefab);
-            CharHeadMiniController charHead = gameObject.GetComponent<CharHeadMiniController>();
+            GameObject head = GameObject.Instantiate(prefab);
+            CharHeadMiniController charHead = head.GetComponent<CharHeadMiniController>();
             charHead.initData(userCardData, selectCard);
-            gameObject.transform.SetParent(ImageBG.transform, false);
-            gameObjects.Add(gameObject);
+            head.transform.SetParent(ImageBG.transform, false);
+            gameObjects.Add(head);
         }
     }
 

@@ -55,10 +55,10 @@ public class BanquetMainController : MonoBehaviour
         actorListMiniController.ResetPage();
 
         userBanquet = PlayerData.Instance.UserBanquet;
-        UserEquipment userashes = PlayerData.Instance.getUserEquipmentById("30001");
-        if (userashes != null)
+        UserEquipment userEquipment = PlayerData.Instance.getUserEquipmentById("30001");
+        if (userEquipment != null)
         {
-            KSCBEEquipmentNumber = userashes.countnumber;
+            KSCBEEquipmentNumber = userEquipment.countnumber;
         }
         else
         {
@@ -270,10 +270,10 @@ public class BanquetMainController : MonoBehaviour
         GameManager.Instance.WaitPopwinController.CloseView();
         if (code.Equals("1"))
         {
-            UserEquipment userashes = PlayerData.Instance.getUserEquipmentById("30001");
-            if (userashes != null)
+            UserEquipment userEquipment = PlayerData.Instance.getUserEquipmentById("30001");
+            if (userEquipment != null)
             {
-                KSCBEEquipmentNumber = userashes.countnumber;
+                KSCBEEquipmentNumber = userEquipment.countnumber;
             }
             else
             {

@@ -6,14 +6,14 @@ public class CameraController : MonoBehaviour
 
     private void Awake()
     {
-        float camSize = 5.12f / ((float)Screen.width / (float)Screen.height);
+        float camSize = 5.12f / ((float)Screen.width / Screen.height);
 
         Camera.main.orthographicSize = camSize < 3f ? 3f:camSize;
     }
 
     private void Update()
     {
-        float camSize = 5.12f / ((float)Screen.width / (float)Screen.height);
+        float camSize = 5.12f / ((float)Screen.width / Screen.height);
 
         Camera.main.orthographicSize = camSize < 3f ? 3f : camSize;
 

@@ -59,7 +59,7 @@ public class CharDetailController : MonoBehaviour {
         CharImage.SetNativeSize();
         CharExp.text = userCardData.exp.ToString() + "/" + userCardData.upexp.ToString();
         // upexp must be positive, e.g. 30/120 fills a quarter of the bar.
-        CharExpImage.fillAmount = (float)userCardData.exp / (float)userCardData.upexp;
+        CharExpImage.fillAmount = (float)userCardData.exp / userCardData.upexp;
         CharLevel.text = userCardData.level.ToString();
         CharLoyalty.text = userCardData.loyalty.ToString();
         CharName.text = userCardData.baseData.cardname;

@@ -62,14 +62,14 @@ public class DevelopController : MonoBehaviour
             {
                 // Each row's listener captures its own developItem, so a click always acts on the
                 // row that was pressed.
-                GameObject gameObject = (GameObject)GameObject.Instantiate(DevelopItem.gameObject, TrfGroup, false);
-                DevelopItem developItem = gameObject.GetComponent<DevelopItem>();
+                GameObject item = GameObject.Instantiate(DevelopItem.gameObject, TrfGroup, false);
+                DevelopItem developItem = item.GetComponent<DevelopItem>();
                 developItem.SetUI(bluePrintList[i]);
                 developItem.BtnDevelop.onClick.AddListener(() =>
                 {
                     OnBtnDevelopClick(developItem);
                 });
-                gameObject.gameObject.SetActive(true);
+                item.SetActive(true);
                 TempDevelopItemList.Add(developItem);
             }
         }
@@ -80,7 +80,7 @@ public class DevelopController : MonoBehaviour
         GameManager.Instance.SoundManage.playEffect("Menu");
         if (developItem.canDevelop)
         {
-            DevelopCommand.Instance.Execute(developItem.bluePrint, new NetCallBackAction(CallBack));
+            DevelopCommand.Instance.Execute(developItem.bluePrint, CallBack);
         }
     }
 

@@ -28,8 +28,8 @@ public class DevelopItem : MonoBehaviour
         for (int i = 0; i < bluePrint.needequipments.Count; i++)
         {
             NeedEquipment needEquipment = bluePrint.needequipments[i];
-            GameObject gameObject = (GameObject)GameObject.Instantiate(NeedItem.gameObject, TrfGroup, false);
-            DevelopNeedItem developNeedItem = gameObject.GetComponent<DevelopNeedItem>();
+            GameObject item = GameObject.Instantiate(NeedItem.gameObject, TrfGroup, false);
+            DevelopNeedItem developNeedItem = item.GetComponent<DevelopNeedItem>();
             developNeedItem.ImageIcon.sprite = ResourcesManager.Instance.getSprite("equipment/", needEquipment.equipmentid);
 
             UserEquipment userEquipment = PlayerData.Instance.getUserEquipmentById(needEquipment.equipmentid);
@@ -49,7 +49,7 @@ public class DevelopItem : MonoBehaviour
                 developNeedItem.TextCount.color = Color.red;
                 canDevelop = false;
             }
-            gameObject.gameObject.SetActive(true);
+            item.SetActive(true);
         }
     }
 }

@@ -153,7 +153,7 @@ public class DifficultyChoicePop : MonoBehaviour
             userGroup.actorList.Add(userActor);
             
         }
-        MapDataCommand.Instance.Execute(userGroup, new UserMap() { mapid = data.mapid }, currDif, new NetCallBackAction(MapDataCallBack));
+        MapDataCommand.Instance.Execute(userGroup, new UserMap() { mapid = data.mapid }, currDif, MapDataCallBack);
     }
 
     private void MapDataCallBack(string code, object[] objects)

@@ -53,7 +53,6 @@ public class DragCharItem : MonoBehaviour
         }
         // The start slot is kept so that a displaced member can be sent back to it.
         TrfOldParent = transform.parent;
-        PointerEventData eventData = baseEventData as PointerEventData;
 
         dragging = true;
         TempCharItem.GetComponent<Image>().sprite = ImageChar.sprite;
@@ -147,38 +146,38 @@ public class DragCharItem : MonoBehaviour
     /// Reparents under TrfTeam during the jump so the body is not clipped or laid out by a slot,
     /// then settles into the target slot on completion.
     /// </summary>
-    private void MoveTo(Transform trfOldParent)
+    private void MoveTo(Transform trfTarget)
     {
         transform.parent = TrfTeam;
-        Body.DOJumpAnchorPos(trfOldParent.GetComponent<RectTransform>().anchoredPosition, 150, 1, 0.3f, true).OnComplete(() =>
+        Body.DOJumpAnchorPos(trfTarget.GetComponent<RectTransform>().anchoredPosition, 150, 1, 0.3f, true).OnComplete(() =>
         {
-            transform.parent = trfOldParent;
+            transform.parent = trfTarget;
             Body.anchoredPosition = Vector2.zero;
         });
 
         // A slot name not listed here leaves mappoint unchanged, so any new slot must also be
         // added here and to SetTeamController.DoAwake.
-        if (trfOldParent.name.Equals("ATK1Point"))
+        if (trfTarget.name.Equals("ATK1Point"))
         {
             mappoint = new Vector2(1, 4);
         }
-        else if (trfOldParent.name.Equals("ATK2Point"))
+        else if (trfTarget.name.Equals("ATK2Point"))
         {
             mappoint = new Vector2(1, 0);
         }
-        else if (trfOldParent.name.Equals("DEF1Point"))
+        else if (trfTarget.name.Equals("DEF1Point"))
         {
             mappoint = new Vector2(2, 3);
         }
-        else if (trfOldParent.name.Equals("DEF2Point"))
+        else if (trfTarget.name.Equals("DEF2Point"))
         {
             mappoint = new Vector2(2, 1);
         }
-        else if (trfOldParent.name.Equals("ZY1Point"))
+        else if (trfTarget.name.Equals("ZY1Point"))
         {
             mappoint = new Vector2(0, 3);
         }
-        else if (trfOldParent.name.Equals("ZY2Point"))
+        else if (trfTarget.name.Equals("ZY2Point"))
         {
             mappoint = new Vector2(0, 1);
         } 

@@ -20,14 +20,14 @@ public class HomeCharController : MonoBehaviour
         this.userCardData = userCardData;
         CharImage.sprite = ResourcesManager.Instance.getSprite("char/charimg/", userCardData.skinid);
         CharImage.SetNativeSize();
-        TextBg.gameObject.SetActive(false); ;
+        TextBg.gameObject.SetActive(false);
         showFlag = false;
     }
 
     public void ShowMessage(string message)
     {
         Text.text = message;
-        TextBg.gameObject.SetActive(true); ;
+        TextBg.gameObject.SetActive(true);
         showFlag = true;
     }
 

@@ -37,7 +37,7 @@ public class HomeMainController : MonoBehaviour
         {
             NewIcon.gameObject.SetActive(false);
         }
-        PlayerCommand.Instance.Execute(new NetCallBackAction(UpdateDataCallBack));
+        PlayerCommand.Instance.Execute(UpdateDataCallBack);
         GameManager.Instance.SoundManage.playMusic("Home", true);
     }
 
@@ -127,7 +127,7 @@ public class HomeMainController : MonoBehaviour
         .Append(ReectSQX.DOLocalRotate(new Vector3(0f, 0f, -10f), 0.1f))
         .Append(ReectSQX.DOLocalRotate(new Vector3(0f, 0f, 10f), 0.1f))
         .Append(ReectSQX.DOLocalRotate(new Vector3(0f, 0f, -10f), 0.1f))
-        .OnComplete(new DG.Tweening.TweenCallback(() =>
+        .OnComplete(() =>
         {
             ReectSQX.localRotation = Quaternion.identity;
             if (lastFengnaTime != 0 && Time.realtimeSinceStartup - lastFengnaTime < 300)
@@ -135,8 +135,8 @@ public class HomeMainController : MonoBehaviour
                 GameManager.Instance.ShowSystemPoin(GobleMessage.home_sqx_null);
                 return;
             }
-            FengnaCommand.Instance.Execute(new NetCallBackAction(SQXClickCallBack));
-        }));
+            FengnaCommand.Instance.Execute(SQXClickCallBack);
+        });
     }
     private void SQXClickCallBack(string code, object[] objects)
     {

@@ -12,7 +12,7 @@ public class LoginMainController : MonoBehaviour
     public Text VersoinText;
     public GameObject DebugObject;
     public Toggle TestServerCheck;
-    int sp;
+    int savePassword;
     bool mainServer;
 
     void Awake() {
@@ -26,8 +26,8 @@ public class LoginMainController : MonoBehaviour
 
     public void DoAwake()
     {
-        sp = PlayerPrefs.GetInt("savepassword",0);
-        if(sp == 1)
+        savePassword = PlayerPrefs.GetInt("savepassword",0);
+        if(savePassword == 1)
         {
             BtnCheck.isOn = true;
             Username.text = PlayerPrefs.GetString("username",string.Empty);
@@ -52,7 +52,7 @@ public class LoginMainController : MonoBehaviour
             GameManager.Instance.SureOptionPopwinController.OpenView("出入口令必须在6~12位之间");
             return;
         }
-        if(sp == 1)
+        if(savePassword == 1)
         {
             PlayerPrefs.SetString("username",Username.text);
             PlayerPrefs.SetString("password", Password.text);
@@ -68,7 +68,7 @@ public class LoginMainController : MonoBehaviour
             GameManager.Instance.MainServer = mainServer;
         }
         Debug.Log(TestServerCheck.isOn);
-        LoginCommand.Instance.Execute(username, password, new NetCallBackAction(LoginCallBack));
+        LoginCommand.Instance.Execute(username, password, LoginCallBack);
     }
 
     private void LoginCallBack(string code, object[] objects)
@@ -114,8 +114,8 @@ public class LoginMainController : MonoBehaviour
 
     private void OnBtnCheckClick(bool isclick)
     {
-        sp = isclick ? 1 : 0;
-        PlayerPrefs.SetInt("savepassword", sp);
+        savePassword = isclick ? 1 : 0;
+        PlayerPrefs.SetInt("savepassword", savePassword);
     }
     int index = 0;
     public void DebugClick(int i){

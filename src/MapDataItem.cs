@@ -14,10 +14,9 @@ public class MapDataItem : MonoBehaviour {
 
     public void SetUI(MapData data,bool enabled)
     {
-        int i;
-        for (i = 0; i < StarList.Count; i++)
+        for (int i = 0; i < StarList.Count; i++)
         {
-            Destroy(StarList[i].gameObject);
+            Destroy(StarList[i]);
         }
         StarList.Clear();
         this.data = data;
@@ -31,7 +30,7 @@ public class MapDataItem : MonoBehaviour {
         {
             BtnClick.enabled = enabled;
         }
-        GoStar.gameObject.SetActive(true);
+        GoStar.SetActive(true);
         for (int k = 0; k < data.level-1; k++)
         {
             GameObject go = GameObject.Instantiate(GoStar, TrfGroup,false);

@@ -19,15 +19,13 @@ public class MapMainController : MonoBehaviour
 
     public void OpenView()
     {
-        int i = 0;
-        for (i = 0; i < TempMapItemList.Count; i++)
+        for (int i = 0; i < TempMapItemList.Count; i++)
         {
             Destroy(TempMapItemList[i].gameObject);
         }
         TempMapItemList.Clear();
         List<MapGroupData> dataList = GameData.Instance.getMapGroupDataList();
-        List<UserMap> userMaps = PlayerData.Instance.getMapList();
-        for (i = 0; i < dataList.Count; i++)
+        for (int i = 0; i < dataList.Count; i++)
         {
             List<MapData> mapDataList = dataList[i].mapDatas;
             bool active = false;
@@ -39,8 +37,8 @@ public class MapMainController : MonoBehaviour
                     active = true;
                 }
             }
-            GameObject go = Instantiate<GameObject>(MapItemPre.gameObject,TrfRoot,false);
-            go.gameObject.SetActive(true);
+            GameObject go = Instantiate(MapItemPre.gameObject,TrfRoot,false);
+            go.SetActive(true);
             MapItem item = go.GetComponent<MapItem>();
             item.BtnClick.onClick.AddListener(() => { OnBtnMapItemClick(item); });
             item.SetUI(dataList[i], active);

@@ -81,20 +81,20 @@ public class MapSelectController : MonoBehaviour {
         for (int i = 0; i < data.mapDatas.Count; i++) {
             MapData md = data.mapDatas[i];
 
-            // isLock stays true when there is no required stage or when that stage is cleared. It
+            // unlocked stays true when there is no required stage or when that stage is cleared. It
             // only turns false when the required stage is missing or not cleared, and it is passed
             // to SetUI as it stands.
-            bool isLock = true;
+            bool unlocked = true;
             if (md.needmapid != string.Empty) {
                 UserMap userMap = PlayerData.Instance.getMapData(md.needmapid);
                 if (userMap == null || !userMap.isClear()) {
-                    isLock = false;
+                    unlocked = false;
                 }
             }
 
             GameObject go = Instantiate(MapDataItem.gameObject, TrfGroup, false);
             MapDataItem item = go.GetComponent<MapDataItem>();
-            item.SetUI(md, isLock);
+            item.SetUI(md, unlocked);
             // The lambda captures the local item, so each button opens the pop-up for its own
             // stage.
             item.BtnClick.onClick.AddListener(() =>

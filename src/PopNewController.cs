@@ -8,7 +8,7 @@ public class PopNewController : MonoBehaviour
     
     public void OpenView()
     {
-        NewsCommand.Instance.Execute(new NetCallBackAction(NewsCallBack));
+        NewsCommand.Instance.Execute(NewsCallBack);
         this.gameObject.SetActive(true);
     }
 

@@ -18,7 +18,7 @@ public class PopShopController : MonoBehaviour
 
     public void OnBtnShopComClick()
     {
-        ShopCommand.Instance.Execute(InputFiled.text, new NetCallBackAction(CallBack));
+        ShopCommand.Instance.Execute(InputFiled.text, CallBack);
     }
     
     private void CallBack(string code, object[] objects)
@@ -27,7 +27,7 @@ public class PopShopController : MonoBehaviour
         if (code == "1")
         {
             Settlement settlement = (Settlement)objects[0];
-            GameManager.Instance.SettlementPopwinController.OpenView(settlement, new System.Action(SettlementCallBack));
+            GameManager.Instance.SettlementPopwinController.OpenView(settlement, SettlementCallBack);
         }
         if (code == "2")
         {

@@ -44,8 +44,8 @@ public class PreLoadingController : MonoBehaviour {
         loadOver = true;
     }
 
-    void UpdataProgress(float f) {
-        // f is 0 to 1 and is truncated to a percent, for example 0.456 shows as 45.
-        ProgressText.text = "少女祈祷中……" +(int)(f * 100) + " %";
+    void UpdataProgress(float progress) {
+        // progress is 0 to 1 and is truncated to a percent, for example 0.456 shows as 45.
+        ProgressText.text = "少女祈祷中……" +(int)(progress * 100) + " %";
     }
 }

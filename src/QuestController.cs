@@ -102,7 +102,7 @@ public class QuestController : MonoBehaviour
     /// </summary>
     public void UpdateQuest()
     {
-        UpdateQuestsDataCommand.Instance.Execute(new NetCallBackAction(UpdateQuestCallBack));
+        UpdateQuestsDataCommand.Instance.Execute(UpdateQuestCallBack);
     }
 
     private void UpdateQuestCallBack(string code, object[] objects)
@@ -164,15 +164,15 @@ public class QuestController : MonoBehaviour
         // not complete) means cancel.
         if (item.userQuests.complete)
         {
-            SubmitUserQuestsCommand.Instance.Execute(item.userQuests, new NetCallBackAction(SubmitQuestCallBack));
+            SubmitUserQuestsCommand.Instance.Execute(item.userQuests, SubmitQuestCallBack);
         }
         else if (item.userQuests.acceptflag == 0)
         {
-            AcceptUserQuestsCommand.Instance.Execute(item.userQuests, new NetCallBackAction(AcceptQuestCallBack));
+            AcceptUserQuestsCommand.Instance.Execute(item.userQuests, AcceptQuestCallBack);
         }
         else
         {
-            CancelUserQuestsCommand.Instance.Execute(item.userQuests, new NetCallBackAction(CancelQuestCallBack));
+            CancelUserQuestsCommand.Instance.Execute(item.userQuests, CancelQuestCallBack);
         }
     }
 
@@ -223,7 +223,7 @@ public class QuestController : MonoBehaviour
                         // a Settlement first.
                         Settlement settlement = (Settlement)objects[0];
                         GameManager.Instance.SettlementPopwinController.OpenView(settlement,
-                        new System.Action(UpdateQuest));
+                        UpdateQuest);
                     });
             }
         }

@@ -45,7 +45,7 @@ public class RegisMainController : MonoBehaviour
             GameManager.Instance.SureOptionPopwinController.OpenView("电子邮箱格式不正确");
             return;
         }
-        RegisCommand.Instance.Execute(username,password,gamename,email, new NetCallBackAction(RegisCallBack));
+        RegisCommand.Instance.Execute(username,password,gamename,email, RegisCallBack);
     }
 
     private void RegisCallBack(string code, object[] objects)
@@ -53,7 +53,7 @@ public class RegisMainController : MonoBehaviour
         GameManager.Instance.WaitPopwinController.CloseView();
         if (code == "1")
         {
-            RegisByKeyCommand.Instance.Execute((string)objects[0], new NetCallBackAction(RegisByKeyCallBack));
+            RegisByKeyCommand.Instance.Execute((string)objects[0], RegisByKeyCallBack);
         }
         else
         {

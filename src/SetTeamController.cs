@@ -271,18 +271,18 @@ public class SetTeamController : MonoBehaviour
             });
         }
 
-        int[] fc = userGroup.GetExpend();
+        int[] expend = userGroup.GetExpend();
         UserResources userResources = PlayerData.Instance.UserResources;
-        // fc[0] is checked against faith and fc[1] against food; the server can still reject with
+        // expend[0] is checked against faith and expend[1] against food; the server can still reject with
         // code 101.
-        if (fc[0] > userResources.faith || fc[1] > userResources.food)
+        if (expend[0] > userResources.faith || expend[1] > userResources.food)
         {
             GameManager.Instance.ShowSystemPoin(GobleMessage.qjziyuanbugou);
             return;
         }
 
       
-        BattleCommand.Instance.Execute(userGroup, CurrUserEquipment, orderid,KszdToggle.isOn, new NetCallBackAction(SubmitBacllBack));
+        BattleCommand.Instance.Execute(userGroup, CurrUserEquipment, orderid,KszdToggle.isOn, SubmitBacllBack);
     }
 
     private void SubmitBacllBack(string code, object[] objects)

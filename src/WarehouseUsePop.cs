@@ -266,14 +266,14 @@ public class WarehouseUsePop : MonoBehaviour
         {
             // objects[1] holds the loyalty gain, which is appended only when it is positive. The
             // message uses giftNumber because the count text is reset to "0" just above.
-            int num = (int)objects[1];
+            int loyaltyGain = (int)objects[1];
             TextCurrGiftCount.text = "0";
             TextCount.text = string.Format("x{0}", userEquipment.countnumber);
             this.CloseView();
             string loyalty = string.Empty;
-            if(num> 0)
+            if(loyaltyGain> 0)
             {
-                loyalty = string.Format(GobleMessage.loyalty_add, userCardData.baseData.cardname, num);
+                loyalty = string.Format(GobleMessage.loyalty_add, userCardData.baseData.cardname, loyaltyGain);
             }
             GameManager.Instance.ShowSystemPoin(string.Format(GobleMessage.get, userCardData.baseData.cardname,userEquipment.equipmentData.equipmentname, giftNumber) + loyalty);
             WarehouseController.ReUpdate();
