@@ -68,14 +68,14 @@ public class BanquetMainController : MonoBehaviour
         {
 
             userCardData = PlayerData.Instance.getUserCardDataById(userBanquet.banquet_cardid);
-            CharImage.sprite = ResourcesManager.Instance.getSprite("char/charimg/", userCardData.skinid);
+            CharImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, userCardData.skinid);
             CharImage.SetNativeSize();
             CharName.text = userCardData.baseData.cardname;
         }
         else
         {
             userCardData = PlayerData.Instance.getUserCardDataById("ATH0001");
-            CharImage.sprite = ResourcesManager.Instance.getSprite("char/charimg/", userCardData.skinid);
+            CharImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, userCardData.skinid);
             CharImage.SetNativeSize();
             CharName.text = userCardData.baseData.cardname;
         }
@@ -136,7 +136,7 @@ public class BanquetMainController : MonoBehaviour
     void onSelect(UserCardData userCardData)
     {
         this.userCardData = userCardData;
-        CharImage.sprite = ResourcesManager.Instance.getSprite("char/charimg/", userCardData.skinid);
+        CharImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, userCardData.skinid);
         CharImage.SetNativeSize();
         CharName.text = userCardData.baseData.cardname;
     }
@@ -156,7 +156,7 @@ public class BanquetMainController : MonoBehaviour
         TimeText.text = banquet.readytime;
         GoldText.text = banquet.gold.ToString();
         FoodText.text = banquet.food.ToString();
-        ImageType.sprite = ResourcesManager.Instance.getSprite("scene/banquet/", "banquet_name_type" + typeid);
+        ImageType.sprite = ResourcesManager.Instance.getSprite(SpriteType.BanquetSprite, "banquet_name_type" + typeid);
 
         ButtonKSCB.gameObject.SetActive(false);
         ButtonYHZB.gameObject.SetActive(true);

@@ -37,7 +37,7 @@ public class BattleActorItem : MonoBehaviour
         this.pcActor = pcActor;
 
         position = Vector3.zero;
-        ActorSprite.sprite = ResourcesManager.Instance.getSprite("char/charcute/", battleActor.skinid);
+        ActorSprite.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharCute, battleActor.skinid);
         if (pcActor)
         {
             // Player-side fighters rest at x = (mappointx - 3) * 1.3, so columns 0..2 land left of
@@ -62,7 +62,7 @@ public class BattleActorItem : MonoBehaviour
 
             if (battleActor.mappointx == 2)
             {
-                HpImg.sprite = ResourcesManager.Instance.getSprite("scene/battle/", "battle_actorbox_dp");
+                HpImg.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleSprite, "battle_actorbox_dp");
             }
         }
         else
@@ -79,7 +79,7 @@ public class BattleActorItem : MonoBehaviour
         // image.
         if (battleActor.cskinid != string.Empty)
         {
-            sprite = ResourcesManager.Instance.getSprite("char/charimg/", battleActor.cskinid);
+            sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, battleActor.cskinid);
         }
 
         // Adding 0 only refreshes the text and fill bar. A fighter that starts at 0 hp or less
@@ -308,7 +308,7 @@ public class BattleActorItem : MonoBehaviour
         
         if (type == "change_skin")
         {
-            ActorSprite.sprite = ResourcesManager.Instance.getSprite("char/charcute/", battleDataBuffUnattack.value);
+            ActorSprite.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharCute, battleDataBuffUnattack.value);
             return;
         }
 
@@ -356,11 +356,11 @@ public class BattleActorItem : MonoBehaviour
         {
             // The icon sprite name is state_a_ or state_m_ followed by the type, so each displayed
             // type needs both sprites.
-            image.sprite = ResourcesManager.Instance.getSprite("effic/BuffName/", "state_a_" + type);
+            image.sprite = ResourcesManager.Instance.getSprite(SpriteType.BuffName, "state_a_" + type);
         }
         else
         {
-            image.sprite = ResourcesManager.Instance.getSprite("effic/BuffName/", "state_m_" + type);
+            image.sprite = ResourcesManager.Instance.getSprite(SpriteType.BuffName, "state_m_" + type);
         }
   
         if (image != null)

@@ -71,8 +71,8 @@ public class BattleController : MonoBehaviour
     /// </summary>
     public void DoAwake()
     {
-        N1.sprite = ResourcesManager.Instance.getSprite("scene/battle/", "battle_n_0");
-        N2.sprite = ResourcesManager.Instance.getSprite("scene/battle/", "battle_n_0");
+        N1.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleSprite, "battle_n_0");
+        N2.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleSprite, "battle_n_0");
 
         P1.text = "00";
         P2.text = "00";
@@ -108,9 +108,9 @@ public class BattleController : MonoBehaviour
         }
 
         MapItemData mapItem = BattleData.mapItem;
-        BgSpriteB.sprite = ResourcesManager.Instance.getSprite("battlebg/", mapItem.battle_b);
-        BgSpriteT.sprite = ResourcesManager.Instance.getSprite("battlebg/", mapItem.battle_t);
-        BgSpriteE.sprite = ResourcesManager.Instance.getSprite("battlebg/", mapItem.battle_e);
+        BgSpriteB.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg, mapItem.battle_b);
+        BgSpriteT.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg, mapItem.battle_t);
+        BgSpriteE.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg, mapItem.battle_e);
 
         SettlementButton.enabled = false;
         BattleSettlementItem.init(BattleData.battleResult);
@@ -119,7 +119,7 @@ public class BattleController : MonoBehaviour
         // its start.
         gameSpeed = PlayerPrefs.GetInt("gameSpeed", 1) < 1 ? 1 : PlayerPrefs.GetInt("gameSpeed", 1);
         Time.timeScale = gameSpeed;
-        SpeedImage.sprite = ResourcesManager.Instance.getSprite("scene/battle/", "battle_kszd_s" + gameSpeed);
+        SpeedImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleSprite, "battle_kszd_s" + gameSpeed);
         GameManager.Instance.SoundManage.stopMusic();
         // The 1.4 second wait set below applies only after JumpToPoint sets index to 0, since
         // doBattle does not run while index is -1.
@@ -336,8 +336,8 @@ public class BattleController : MonoBehaviour
     {
         // Two-digit display: round 17 shows sprites battle_n_1 and battle_n_7; rounds above 99
         // give a first digit above 9.
-        N1.sprite = ResourcesManager.Instance.getSprite("scene/battle/", "battle_n_" + battleDataRound.rounds / 10);
-        N2.sprite = ResourcesManager.Instance.getSprite("scene/battle/", "battle_n_" + battleDataRound.rounds % 10);
+        N1.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleSprite, "battle_n_" + battleDataRound.rounds / 10);
+        N2.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleSprite, "battle_n_" + battleDataRound.rounds % 10);
     }
 
     /// <summary>
@@ -376,7 +376,7 @@ public class BattleController : MonoBehaviour
         {
             gameSpeed = 0;
         }
-        SpeedImage.sprite = ResourcesManager.Instance.getSprite("scene/battle/", "battle_kszd_s" + gameSpeed);
+        SpeedImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleSprite, "battle_kszd_s" + gameSpeed);
         PlayerPrefs.SetInt("gameSpeed", gameSpeed);
         Time.timeScale = gameSpeed;
     }
@@ -388,7 +388,7 @@ public class BattleController : MonoBehaviour
         {
             gameSpeed = 3;
         }
-        SpeedImage.sprite = ResourcesManager.Instance.getSprite("scene/battle/", "battle_kszd_s" + gameSpeed);
+        SpeedImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleSprite, "battle_kszd_s" + gameSpeed);
         PlayerPrefs.SetInt("gameSpeed", gameSpeed);
         Time.timeScale = gameSpeed;
     }

@@ -66,7 +66,7 @@ public class BattleSettlementItem : MonoBehaviour
         {
             // The template is filled in first and then cloned, so each clone keeps these values;
             // the template itself keeps the last card's data.
-            ActorHead.sprite = ResourcesManager.Instance.getSprite("char/charhead/", userCardData.skinid);
+            ActorHead.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharHead, userCardData.skinid);
             Name.text = userCardData.baseData.cardname;
             Exp.text = "+" + userCardData.addexp;
             GameObject actor = Instantiate(this.Actor, this.Actor.transform.position, this.Actor.transform.rotation, ActorList);
@@ -77,7 +77,7 @@ public class BattleSettlementItem : MonoBehaviour
         List<UserEquipment> userEquipments = battleResult.settlement.userEquipments;
         foreach (UserEquipment userEquipment in userEquipments)
         {
-            this.Item.sprite = ResourcesManager.Instance.getSprite("equipment/", userEquipment.equipmentid);
+            this.Item.sprite = ResourcesManager.Instance.getSprite(SpriteType.EquipmentImg, userEquipment.equipmentid);
             Number.text = "x" + userEquipment.addnumber;
             Image item = Instantiate(this.Item, this.Item.transform.position, this.Item.transform.rotation, ItemList);
             item.gameObject.SetActive(true);

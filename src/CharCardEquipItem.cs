@@ -15,7 +15,7 @@ public class CharCardEquipItem : MonoBehaviour {
     /// </summary>
     public void SetUI(UserCardEquipment equip) {
         this.equip = equip;
-        ImageIcon.sprite = ResourcesManager.Instance.getSprite("equipment/", equip.equipmentid);
+        ImageIcon.sprite = ResourcesManager.Instance.getSprite(SpriteType.EquipmentImg, equip.equipmentid);
         TextName.text = equip.equipmentData.equipmentname;
         TextDes.text = equip.equipmentData.property;
     }

@@ -55,7 +55,7 @@ public class CharDetailController : MonoBehaviour {
         // Closes any open FK list so it never carries over to another card.
         charDetailFKListController.gameObject.SetActive(false);
         this.userCardData = userCardData;
-        CharImage.sprite = ResourcesManager.Instance.getSprite("char/charimg/", userCardData.skinid);
+        CharImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, userCardData.skinid);
         CharImage.SetNativeSize();
         CharExp.text = userCardData.exp.ToString() + "/" + userCardData.upexp.ToString();
         // upexp must be positive, e.g. 30/120 fills a quarter of the bar.

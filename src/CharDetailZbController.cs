@@ -37,7 +37,7 @@ public class CharDetailZbController : MonoBehaviour
             return;
         }
         image.gameObject.SetActive(true);
-        image.sprite = ResourcesManager.Instance.getSprite("equipment/", equip.equipmentid);
+        image.sprite = ResourcesManager.Instance.getSprite(SpriteType.EquipmentImg, equip.equipmentid);
         text.text = equip.equipmentData.equipmentname;
     }
 

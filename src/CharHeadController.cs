@@ -28,7 +28,7 @@ public class CharHeadController : MonoBehaviour
         this.cardId = cardId;
         this.action = action;
         UserCardData userCardData = PlayerData.Instance.getUserCardDataById(cardId);
-        ImageCharHead.sprite = ResourcesManager.Instance.getSprite("char/charhead/", userCardData.skinid);
+        ImageCharHead.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharHead, userCardData.skinid);
         ImageCharHead.SetNativeSize();
         Name.text = userCardData.baseData.cardname;
         Loyalty.text = userCardData.loyalty.ToString();

@@ -17,7 +17,7 @@ public class CharHeadMiniController : MonoBehaviour
 
     public void initData(UserCardData userCardData, Action<UserCardData> action)
     {
-        ImageCharHead.sprite = ResourcesManager.Instance.getSprite("char/charhead/", userCardData.skinid);
+        ImageCharHead.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharHead, userCardData.skinid);
         ImageCharHead.SetNativeSize();
         Name.text = userCardData.baseData.cardname;
         Loyalty.text = userCardData.loyalty.ToString();

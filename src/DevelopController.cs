@@ -45,13 +45,13 @@ public class DevelopController : MonoBehaviour
         UserCardData userCardData = PlayerData.Instance.getUserCardDataById(UserCardIdArray[index]);
         if(userCardData != null)
         {
-            ImageChar.sprite = ResourcesManager.Instance.getSprite("char/charimg/", userCardData.skinid);
+            ImageChar.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, userCardData.skinid);
         }
         else
         {
             // When the player does not own the card, the image falls back to the card id with "01"
             // appended.
-            ImageChar.sprite = ResourcesManager.Instance.getSprite("char/charimg/", UserCardIdArray[index] + "01");
+            ImageChar.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, UserCardIdArray[index] + "01");
         }
        
 

@@ -30,7 +30,7 @@ public class DevelopItem : MonoBehaviour
             NeedEquipment needEquipment = bluePrint.needequipments[i];
             GameObject item = GameObject.Instantiate(NeedItem.gameObject, TrfGroup, false);
             DevelopNeedItem developNeedItem = item.GetComponent<DevelopNeedItem>();
-            developNeedItem.ImageIcon.sprite = ResourcesManager.Instance.getSprite("equipment/", needEquipment.equipmentid);
+            developNeedItem.ImageIcon.sprite = ResourcesManager.Instance.getSprite(SpriteType.EquipmentImg, needEquipment.equipmentid);
 
             UserEquipment userEquipment = PlayerData.Instance.getUserEquipmentById(needEquipment.equipmentid);
             if (userEquipment != null)

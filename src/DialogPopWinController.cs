@@ -94,7 +94,7 @@ public class DialogPopWinController : MonoBehaviour
             //----背景图
             if ( d.bgid.Length>0 )
             {
-                this.BgDialog.sprite = ResourcesManager.Instance.getSprite("bg/", d.bgid);
+                this.BgDialog.sprite = ResourcesManager.Instance.getSprite(SpriteType.DialogBg, d.bgid);
                 this.BgDialog.SetNativeSize();
                 this.BgDialog.enabled = true;
             }
@@ -106,7 +106,7 @@ public class DialogPopWinController : MonoBehaviour
             //--左侧角色图
             if (d.lchar != string.Empty)
             {
-                this.CharImageL.sprite = ResourcesManager.Instance.getSprite("char/charimg/", d.lchar);
+                this.CharImageL.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, d.lchar);
                 this.CharImageL.SetNativeSize();
                 this.CharImageL.enabled = true;
             }
@@ -135,7 +135,7 @@ public class DialogPopWinController : MonoBehaviour
             //---右侧角色图
             if (d.rchar != string.Empty)
             {
-                this.CharImageR.sprite = ResourcesManager.Instance.getSprite("char/charimg/", d.rchar);
+                this.CharImageR.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, d.rchar);
                 this.CharImageR.SetNativeSize();
                 this.CharImageR.enabled = true;
             }

@@ -18,7 +18,7 @@ public class HomeCharController : MonoBehaviour
     public void init(UserCardData userCardData)
     {
         this.userCardData = userCardData;
-        CharImage.sprite = ResourcesManager.Instance.getSprite("char/charimg/", userCardData.skinid);
+        CharImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, userCardData.skinid);
         CharImage.SetNativeSize();
         TextBg.gameObject.SetActive(false);
         showFlag = false;

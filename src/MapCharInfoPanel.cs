@@ -27,7 +27,7 @@ public class MapCharInfoPanel : MonoBehaviour
         }
 
         TrfInfo.gameObject.SetActive(true);
-        ImageChar.sprite = ResourcesManager.Instance.getSprite("char/charhead/", userCardData.skinid);
+        ImageChar.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharHead, userCardData.skinid);
         TextName.text = userCardData.baseData.cardname;
         TxtX.text = userCardData.loyalty.ToString();
         TxtLv.text = userCardData.level.ToString();

@@ -25,7 +25,7 @@ public class MapDataItem : MonoBehaviour {
         {
             TextName.color = Color.gray;
         }
-        ImageBg.sprite = ResourcesManager.Instance.getSprite("scene/mapselect/", data.mapid + "_name_bg");
+        ImageBg.sprite = ResourcesManager.Instance.getSprite(SpriteType.MapSelectBg, data.mapid + "_name_bg");
         if (BtnClick != null)
         {
             BtnClick.enabled = enabled;

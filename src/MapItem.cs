@@ -19,12 +19,12 @@ public class MapItem : MonoBehaviour
 
         if (active)
         {
-            ImageTxt.sprite = ResourcesManager.Instance.getSprite("scene/map/", "mapselect_" + data.groupid);
+            ImageTxt.sprite = ResourcesManager.Instance.getSprite(SpriteType.MapItemTxt, "mapselect_" + data.groupid);
         }
         else
         {
             string ImageTxtName = "mapselect_" + data.groupid + "_on";
-            ImageTxt.sprite = ResourcesManager.Instance.getSprite("scene/map/", ImageTxtName);
+            ImageTxt.sprite = ResourcesManager.Instance.getSprite(SpriteType.MapItemTxt, ImageTxtName);
 
             if (ImageTxt.sprite == null)
                 Debug.Log(ImageTxtName);

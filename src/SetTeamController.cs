@@ -109,7 +109,7 @@ public class SetTeamController : MonoBehaviour
                 TextHpValue.text = string.Format("{0}/{1}", userActor.hp, userActor.userCardData.c_hp());
                 // Float cast keeps the fill from truncating to 0, e.g. 45/60 gives 0.75.
                 ImageHpSlider.fillAmount = (float)userActor.hp / userActor.userCardData.c_hp();
-                ImageLeaderChar.sprite = ResourcesManager.Instance.getSprite("char/charcute/", userActor.userCardData.skinid);
+                ImageLeaderChar.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharCute, userActor.userCardData.skinid);
                 ImageLeaderChar.SetNativeSize();
             }
             else
@@ -149,7 +149,7 @@ public class SetTeamController : MonoBehaviour
                 }
 
                 dragCharItem.gameObject.SetActive(true);
-                dragCharItem.ImageChar.sprite = ResourcesManager.Instance.getSprite("char/charcute/", userActor.userCardData.skinid);
+                dragCharItem.ImageChar.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharCute, userActor.userCardData.skinid);
                 dragCharItem.ImageChar.SetNativeSize();
                 // Starts off-screen to the left; JumpToPoint or the reset below brings the body
                 // in.
@@ -166,9 +166,9 @@ public class SetTeamController : MonoBehaviour
         {
             StartCoroutine(JumpToPoint());
             CJButtons[1].gameObject.SetActive(false);
-            BgSpriteB.sprite = ResourcesManager.Instance.getSprite("battlebg/", "battle_b_ready");
-            BgSpriteT.sprite = ResourcesManager.Instance.getSprite("battlebg/",  "battle_t_ready");
-            BgSpriteE.sprite = ResourcesManager.Instance.getSprite("battlebg/",  "battle_e_ready");
+            BgSpriteB.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg, "battle_b_ready");
+            BgSpriteT.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg,  "battle_t_ready");
+            BgSpriteE.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg,  "battle_e_ready");
         }
         else
         {
@@ -184,9 +184,9 @@ public class SetTeamController : MonoBehaviour
                 CJButtons[1].gameObject.SetActive(false);
             }
 
-            BgSpriteB.sprite = ResourcesManager.Instance.getSprite("battlebg/", mapItemData.battle_b);
-            BgSpriteT.sprite = ResourcesManager.Instance.getSprite("battlebg/", mapItemData.battle_t);
-            BgSpriteE.sprite = ResourcesManager.Instance.getSprite("battlebg/", mapItemData.battle_e);
+            BgSpriteB.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg, mapItemData.battle_b);
+            BgSpriteT.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg, mapItemData.battle_t);
+            BgSpriteE.sprite = ResourcesManager.Instance.getSprite(SpriteType.BattleBg, mapItemData.battle_e);
             RectLeader.localPosition = new Vector3(0, 0f, 0f);
 
             for (int i = 0; i < DragCharItemList.Count; i++)
@@ -346,7 +346,7 @@ public class SetTeamController : MonoBehaviour
         if (CurrUserEquipment == null || CurrUserEquipment != item.userEquipment)
         {
             CurrUserEquipment = item.userEquipment;
-            ImageEquipIcon.sprite = ResourcesManager.Instance.getSprite("equipment/", item.userEquipment.equipmentid);
+            ImageEquipIcon.sprite = ResourcesManager.Instance.getSprite(SpriteType.EquipmentImg, item.userEquipment.equipmentid);
             ImageEquipIcon.gameObject.SetActive(true);
         }
         else

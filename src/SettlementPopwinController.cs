@@ -116,7 +116,7 @@ public class SettlementPopwinController : MonoBehaviour
             GameManager.Instance.SoundManage.playEffect("DevelopSuccess");
             //装备
             UserEquipment userEquipment = settlement.userEquipments[EquipmentIndex];
-            EquipmentImage.sprite = ResourcesManager.Instance.getSprite("equipment/",userEquipment.equipmentid);
+            EquipmentImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.EquipmentImg,userEquipment.equipmentid);
             EquipmentImage.SetNativeSize();
 
             EquipmentName.text = userEquipment.equipmentData.equipmentname;
@@ -144,7 +144,7 @@ public class SettlementPopwinController : MonoBehaviour
             UserCardData userCardData = settlement.userCardDatas[CharIndex];
             CardSkin skin = userCardData.addskin;
 
-            CharImage.sprite = ResourcesManager.Instance.getSprite("char/charimg/", skin.skinid);
+            CharImage.sprite = ResourcesManager.Instance.getSprite(SpriteType.CharImg, skin.skinid);
             CharImage.SetNativeSize();
 
             TextSkinname.text = skin.skinname;

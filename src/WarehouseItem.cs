@@ -19,7 +19,7 @@ public class WarehouseItem : MonoBehaviour
     {
         this.userEquipment = userEquipment;
 
-        ImageIcon.sprite = ResourcesManager.Instance.getSprite("equipment/",userEquipment.equipmentid);
+        ImageIcon.sprite = ResourcesManager.Instance.getSprite(SpriteType.EquipmentImg,userEquipment.equipmentid);
         TextName.text = userEquipment.equipmentData.equipmentname;
         // Count shown as "x3" for a count of 3.
         TextCount.text = string.Format("x{0}", userEquipment.countnumber);

@@ -49,7 +49,7 @@ public class WarehouseUsePop : MonoBehaviour
         currState = 0;
         ChangeState();
 
-        ImageIcon.sprite = ResourcesManager.Instance.getSprite("equipment/", userEquipment.equipmentid);
+        ImageIcon.sprite = ResourcesManager.Instance.getSprite(SpriteType.EquipmentImg, userEquipment.equipmentid);
         TextName.text = userEquipment.equipmentData.equipmentname;
         TextCount.text = string.Format("x{0}",userEquipment.countnumber);
         TextDes.text = userEquipment.equipmentData.description;
