@@ -173,7 +173,7 @@ public class AdventureTests
         return p.Find<BattleController>();
     }
 
-    /// <summary>Job 17: order, filters saved, accept → `id_0`, hand in → pop-up → reload, cancel; 1001 opens the map.</summary>
+    /// <summary>Order, filters saved, accept → `id_0`, hand in → pop-up → reload, cancel; 1001 opens the map.</summary>
     [Fact]
     public void QuestsAcceptHandInAndReload()
     {
@@ -238,7 +238,7 @@ public class AdventureTests
         Assert.Equal("HomeScene", p.Screen);
     }
 
-    /// <summary>Job 19: slots filled, swapped, emptied; tab saved; offered difficulties, choice saved; empty or barred team → message.</summary>
+    /// <summary>Slots filled, swapped, emptied; tab saved; offered difficulties, choice saved; empty or barred team → message.</summary>
     [Fact]
     public void SlotsTabsDifficultyAndGoChecks()
     {
@@ -270,7 +270,7 @@ public class AdventureTests
         Assert.Equal(GobleMessage.juesebugou + "|" + GobleMessage.jueseditujinzhi + "女仆", Notices(p));
     }
 
-    /// <summary>Job 20: slots, drag to swap or move; one item, again drops it; low food, 101, 300 → messages; → battle.</summary>
+    /// <summary>Slots, drag to swap or move; one item, again drops it; low food, 101, 300 → messages; → battle.</summary>
     [Fact]
     public void TeamSetupDragsItemAndStartsBattle()
     {
@@ -323,7 +323,7 @@ public class AdventureTests
         Assert.IsType<BattleDataBuff>(data.battleDataList[0]);
     }
 
-    /// <summary>Job 21: the server's replays between quest dialogs; results; next stage, then stages; paid; kept.</summary>
+    /// <summary>The server's replays between quest dialogs; results; next stage, then stages; paid; kept.</summary>
     [Fact]
     public void BattleReplaysStagesPaysAndKeepsProgress()
     {
@@ -428,7 +428,7 @@ public class AdventureTests
         Assert.Equal("Falsebattle_kszd_s101", speed());
     }
 
-    /// <summary>Job 22: camera size, click burst and drag trail, a list drop that barely moved clicks the pressed button.</summary>
+    /// <summary>Camera size, click burst and drag trail, a list drop that barely moved clicks the pressed button.</summary>
     [Fact]
     public void CameraClickTrailAndListDrop()
     {

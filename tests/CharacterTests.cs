@@ -47,7 +47,7 @@ public class CharacterTests
         return p.Find<CharDetailController>();
     }
 
-    /// <summary>Job 10: a short row of heads; a head opens the detail; browsing wraps; tabs; closing brings the top bar back.</summary>
+    /// <summary>A short row of heads; a head opens the detail; browsing wraps; tabs; closing brings the top bar back.</summary>
     [Fact]
     public void ListOpensDetailBrowsesTabsAndCloses()
     {
@@ -89,7 +89,7 @@ public class CharacterTests
         }
     }
 
-    /// <summary>Job 10: the spell card tab shows the skin's three spells, locked while the level is below need_level.</summary>
+    /// <summary>The spell card tab shows the skin's three spells, locked while the level is below need_level.</summary>
     [Fact]
     public void SpellTabLocksSpellsAboveTheLevel()
     {
@@ -105,7 +105,7 @@ public class CharacterTests
         }
     }
 
-    /// <summary>Job 11: change outfit redraws with the next owned skin, wraps to the first, and closing reloads the head.</summary>
+    /// <summary>Change outfit redraws with the next owned skin, wraps to the first, and closing reloads the head.</summary>
     [Fact]
     public void ChangeOutfitShowsNextSkinAndReloadsHead()
     {
@@ -130,7 +130,7 @@ public class CharacterTests
         }
     }
 
-    /// <summary>Job 11: a one-skin card has the button disabled, and a forced change is refused and leaves the detail.</summary>
+    /// <summary>A one-skin card has the button disabled, and a forced change is refused and leaves the detail.</summary>
     [Fact]
     public void OneSkinCardCannotChangeOutfit()
     {
@@ -147,7 +147,7 @@ public class CharacterTests
         }
     }
 
-    /// <summary>Job 12: the weapon slot's list; choosing the equipped item takes it off, choosing it again equips it; stats follow.</summary>
+    /// <summary>The weapon slot's list; choosing the equipped item takes it off, choosing it again equips it; stats follow.</summary>
     [Fact]
     public void EquipmentTabTakesOffAndEquips()
     {
@@ -183,7 +183,7 @@ public class CharacterTests
         }
     }
 
-    /// <summary>Job 12: a second weapon given to the card replaces the equipped one; a refused change shows the error and keeps the slot.</summary>
+    /// <summary>A second weapon given to the card replaces the equipped one; a refused change shows the error and keeps the slot.</summary>
     [Fact]
     public void OtherWeaponReplacesEquippedAndRefusalKeepsSlot()
     {
@@ -216,7 +216,7 @@ public class CharacterTests
         }
     }
 
-    /// <summary>Job 13: feat points raise stats one by one (no more than the feat), are sent, and the reply's card is shown.</summary>
+    /// <summary>Feat points raise stats one by one (no more than the feat), are sent, and the reply's card is shown.</summary>
     [Fact]
     public void StatPointsAreSpentAndSent()
     {
@@ -239,7 +239,7 @@ public class CharacterTests
         }
     }
 
-    /// <summary>Job 13: raising more than the server's feat is refused: the error shows and the stored card and pending points stay.</summary>
+    /// <summary>Raising more than the server's feat is refused: the error shows and the stored card and pending points stay.</summary>
     [Fact]
     public void RaisingMoreThanFeatIsRefused()
     {

@@ -71,7 +71,7 @@ public class EconomyTests
         return e == null ? 0 : e.countnumber;
     }
 
-    /// <summary>Job 14: type, prepare (paid, count down), fast preparation with 30001, hand in → a new character, screen back to its start; types 2–4 on the next visit.</summary>
+    /// <summary>Type, prepare (paid, count down), fast preparation with 30001, hand in → a new character, screen back to its start; types 2–4 on the next visit.</summary>
     [Fact]
     public void BanquetPreparedFastAndHandedInGivesNewCharacter()
     {
@@ -113,7 +113,7 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 14: the type choice (only the first banquet without ATH0002; too dear or unknown → message; back), and the host picker's pages of 10, wrapping both ways, the page kept between openings.</summary>
+    /// <summary>The type choice (only the first banquet without ATH0002; too dear or unknown → message; back), and the host picker's pages of 10, wrapping both ways, the page kept between openings.</summary>
     [Fact]
     public void BanquetTypeChoiceAndHostPickerPages()
     {
@@ -156,7 +156,7 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 14: a host chosen in the picker; a guest already met gains loyalty; re-entry keeps the count down; too few 30001 → message.</summary>
+    /// <summary>A host chosen in the picker; a guest already met gains loyalty; re-entry keeps the count down; too few 30001 → message.</summary>
     [Fact]
     public void BanquetHostLoyaltyAndTooFewItems()
     {
@@ -213,7 +213,7 @@ public class EconomyTests
             .Select(t => t.text + (t.color == Color.red ? " red" : "")).ToArray();
     }
 
-    /// <summary>Job 15: develop a blueprint → DevelopCommand → the reward pop-up; gold and materials paid, rows redrawn.</summary>
+    /// <summary>Develop a blueprint → DevelopCommand → the reward pop-up; gold and materials paid, rows redrawn.</summary>
     [Fact]
     public void DevelopMakesItemAndPays()
     {
@@ -242,7 +242,7 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 15: the 7 categories wrap both ways, each with its picture, character and blueprints; short needs in red do nothing.</summary>
+    /// <summary>The 7 categories wrap both ways, each with its picture, character and blueprints; short needs in red do nothing.</summary>
     [Fact]
     public void DevelopCategoriesWrapAndShortNeedsAreRed()
     {
@@ -283,7 +283,7 @@ public class EconomyTests
         return c.gameObject.activeInHierarchy ? c.name : "";
     }
 
-    /// <summary>Job 16: tabs by type; the pop-up shows the item's data and only the buttons its flags allow.</summary>
+    /// <summary>Tabs by type; the pop-up shows the item's data and only the buttons its flags allow.</summary>
     [Fact]
     public void WarehouseTabsAndItemButtonsFollowFlags()
     {
@@ -309,7 +309,7 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 16: sell many: keypad digits clamped to the stock, backspace, confirm → SellCommand → resource pop-up, list redrawn.</summary>
+    /// <summary>Sell many: keypad digits clamped to the stock, backspace, confirm → SellCommand → resource pop-up, list redrawn.</summary>
     [Fact]
     public void WarehouseSellManyByKeypad()
     {
@@ -337,7 +337,7 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 16: the last one sold (confirm, no keypad: the pop-up closes, the row goes), and a weapon or armour given one at a time (no keypad) → GiftCommand → "obtained" notice with the loyalty gain.</summary>
+    /// <summary>The last one sold (confirm, no keypad: the pop-up closes, the row goes), and a weapon or armour given one at a time (no keypad) → GiftCommand → "obtained" notice with the loyalty gain.</summary>
     [Fact]
     public void WarehouseLastOneSoldOrGivenWithoutKeypad()
     {
@@ -372,7 +372,7 @@ public class EconomyTests
         }
     }
 
-    /// <summary>Job 16: gift many by keypad; an item for another character → message, nothing sent.</summary>
+    /// <summary>Gift many by keypad; an item for another character → message, nothing sent.</summary>
     [Fact]
     public void WarehouseGiftByKeypadAndOnlyToItsCharacter()
     {

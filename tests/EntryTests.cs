@@ -48,7 +48,7 @@ public class EntryTests
         return "http://localhost:" + port + "/TouHouServer/";
     }
 
-    /// <summary>Job 1: a second start downloads only the table whose MD5 no longer matches, and opens login after 3 s; a failed download keeps the saved copies.</summary>
+    /// <summary>A second start downloads only the table whose MD5 no longer matches, and opens login after 3 s; a failed download keeps the saved copies.</summary>
     [Fact]
     public void SecondStartDownloadsOnlyChangedTables()
     {
@@ -89,7 +89,7 @@ public class EntryTests
         Assert.Equal(server.Game.T.Served("Card"), File.ReadAllBytes(Path.Combine(dir, "Card")));
     }
 
-    /// <summary>Job 2: typed user and password, the login button, then home with the top bar filled.</summary>
+    /// <summary>Typed user and password, the login button, then home with the top bar filled.</summary>
     [Fact]
     public void LogInOpensHomeWithTopBar()
     {
@@ -109,7 +109,7 @@ public class EntryTests
         }
     }
 
-    /// <summary>Job 2: the length checks and the server's refusal codes 200, 202, 201, 211 and 100 give their messages.</summary>
+    /// <summary>The length checks and the server's refusal codes 200, 202, 201, 211 and 100 give their messages.</summary>
     [Fact]
     public void LogInRefusalsGiveTheirMessages()
     {
@@ -137,7 +137,7 @@ public class EntryTests
         }
     }
 
-    /// <summary>Job 2: with "save password" ticked the pair is stored and filled in at the next start.</summary>
+    /// <summary>With "save password" ticked the pair is stored and filled in at the next start.</summary>
     [Fact]
     public void SavedPasswordIsFilledInNextTime()
     {
@@ -159,7 +159,7 @@ public class EntryTests
         }
     }
 
-    /// <summary>Job 2: the debug panel opens only after DebugClick 0, 1, 2 in that order.</summary>
+    /// <summary>The debug panel opens only after DebugClick 0, 1, 2 in that order.</summary>
     [Fact]
     public void DebugClicksInOrderOpenDebugPanel()
     {
@@ -188,7 +188,7 @@ public class EntryTests
             "type RegisScene/PasswordT " + repeat, "type RegisScene/Email " + email, "call RegisMainController.Regis");
     }
 
-    /// <summary>Job 3: the register screen opens with its dialog; a new player registers, returns to login and logs in.</summary>
+    /// <summary>The register screen opens with its dialog; a new player registers, returns to login and logs in.</summary>
     [Fact]
     public void RegisterThenLogInAsNewPlayer()
     {
@@ -207,7 +207,7 @@ public class EntryTests
         }
     }
 
-    /// <summary>Job 3: the field checks, a taken name or user (the server's message), and Exit back to login.</summary>
+    /// <summary>The field checks, a taken name or user (the server's message), and Exit back to login.</summary>
     [Fact]
     public void RegisterRefusalsAndExit()
     {
@@ -239,7 +239,7 @@ public class EntryTests
         }
     }
 
-    /// <summary>Job 9: the first-login dialog shows a line per click with names ("P" is the player), backgrounds, and runs its follow-up at the end.</summary>
+    /// <summary>The first-login dialog shows a line per click with names ("P" is the player), backgrounds, and runs its follow-up at the end.</summary>
     [Fact]
     public void DialogStepsLineByLineThenRunsFollowUp()
     {
@@ -270,7 +270,7 @@ public class EntryTests
         }
     }
 
-    /// <summary>Job 9: skip closes the dialog at once and still runs the follow-up.</summary>
+    /// <summary>Skip closes the dialog at once and still runs the follow-up.</summary>
     [Fact]
     public void DialogSkipRunsFollowUp()
     {
@@ -290,7 +290,7 @@ public class EntryTests
         }
     }
 
-    /// <summary>Job 23: a call whose session the server does not know gives the lost-login message, then the login screen.</summary>
+    /// <summary>A call whose session the server does not know gives the lost-login message, then the login screen.</summary>
     [Fact]
     public void UnknownSessionReturnsToLogin()
     {
@@ -315,7 +315,7 @@ public class EntryTests
         }
     }
 
-    /// <summary>Job 23: a "500" or "error" reply gives the system error message; no server gives the request's error.</summary>
+    /// <summary>A "500" or "error" reply gives the system error message; no server gives the request's error.</summary>
     [Fact]
     public void ErrorRepliesAndNoServerGiveMessages()
     {

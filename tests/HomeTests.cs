@@ -34,7 +34,7 @@ public class HomeTests
         p.Idle();
     }
 
-    /// <summary>Job 4: home shows the leader, the first-login dialog once, the news badge, and data refreshed on every visit.</summary>
+    /// <summary>Home shows the leader, the first-login dialog once, the news badge, and data refreshed on every visit.</summary>
     [Fact]
     public void HomeShowsLeaderFirstDialogOnceBadgeAndRefreshesData()
     {
@@ -60,7 +60,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 4: a tap shows the quest-1001 line until it is accepted, then the hour's line; a second tap hides it.</summary>
+    /// <summary>A tap shows the quest-1001 line until it is accepted, then the hour's line; a second tap hides it.</summary>
     [Fact]
     public void CharacterTapShowsQuestOrHourLineAndSecondTapHides()
     {
@@ -82,7 +82,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 4: character list, develop and quests show their hint the first time, then open.</summary>
+    /// <summary>Character list, develop and quests show their hint the first time, then open.</summary>
     [Fact]
     public void MenusShowTheirHintOnceThenOpen()
     {
@@ -104,7 +104,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 4: banquet and map give their line while quest 1001 is not accepted, and open once it is.</summary>
+    /// <summary>Banquet and map give their line while quest 1001 is not accepted, and open once it is.</summary>
     [Fact]
     public void BanquetAndMapWaitForQuest1001()
     {
@@ -127,7 +127,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 5: the offering box shakes, gives resources shown in the pop-up and the top bar, then is empty.</summary>
+    /// <summary>The offering box shakes, gives resources shown in the pop-up and the top bar, then is empty.</summary>
     [Fact]
     public void OfferingBoxGivesResourcesThenIsEmpty()
     {
@@ -152,7 +152,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 5: a new program within the server's 300 s gets the server's refusal (code 3) and its message.</summary>
+    /// <summary>A new program within the server's 300 s gets the server's refusal (code 3) and its message.</summary>
     [Fact]
     public void OfferingBoxRefusedByServerWithin300s()
     {
@@ -169,7 +169,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 6: a good code steps through resources, items and the new character, then closes the shop.</summary>
+    /// <summary>A good code steps through resources, items and the new character, then closes the shop.</summary>
     [Fact]
     public void RedeemCodeStepsThroughRewardsThenClosesShop()
     {
@@ -198,7 +198,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 6: an unknown code and a code already used give their messages and no reward.</summary>
+    /// <summary>An unknown code and a code already used give their messages and no reward.</summary>
     [Fact]
     public void RedeemCodeUnknownAndUsedGiveMessages()
     {
@@ -217,7 +217,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 7: the news shows its text and remembers its id, so the badge is gone at the next visit.</summary>
+    /// <summary>The news shows its text and remembers its id, so the badge is gone at the next visit.</summary>
     [Fact]
     public void NewsShowsTextAndBadgeIsGoneNextVisit()
     {
@@ -236,7 +236,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 8: the top bar shows name, level, exp text and bar, gold, faith and food, and follows a reward.</summary>
+    /// <summary>The top bar shows name, level, exp text and bar, gold, faith and food, and follows a reward.</summary>
     [Fact]
     public void TopBarShowsResourcesAndFollowsChanges()
     {
@@ -253,7 +253,7 @@ public class HomeTests
         }
     }
 
-    /// <summary>Job 8: settings' sliders set the volumes, saved on close and used at the next start; exit ends the program.</summary>
+    /// <summary>Settings' sliders set the volumes, saved on close and used at the next start; exit ends the program.</summary>
     [Fact]
     public void SettingsVolumesSavedAndUsedAtNextStartAndExitQuits()
     {

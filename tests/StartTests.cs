@@ -37,7 +37,7 @@ public class StartTests
         }
     }
 
-    /// <summary>Job 1: the download saves every table, reaches 100 % and opens the login screen; the tables load.</summary>
+    /// <summary>The download saves every table, reaches 100 % and opens the login screen; the tables load.</summary>
     [Fact]
     public void DownloadSavesTablesAndOpensLogin()
     {

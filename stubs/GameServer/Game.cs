@@ -1,5 +1,5 @@
 // Plain stand-in for the game's server, not the real server: the players it keeps in memory and its answers to
-// the client's calls (shared/SERVER.md). Every reply is a JSON object with "code" and the fields that the calling
+// the client's calls. Every reply is a JSON object with "code" and the fields that the calling
 // *Command's updateData reads; numbers are JSON strings, as the client casts them to string and parses them.
 using System.Security.Cryptography;
 using System.Text;

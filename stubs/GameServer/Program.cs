@@ -1,5 +1,5 @@
 // Plain stand-in for the game's server, not the real server: it serves the client's data tables and answers
-// its calls (shared/SERVER.md) from the state it keeps in memory. Start: dotnet run --project stubs/GameServer [--port N]
+// its calls from the state it keeps in memory. Start: dotnet run --project stubs/GameServer [--port N]
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
