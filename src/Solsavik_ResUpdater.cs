@@ -113,10 +113,9 @@ internal class Solsavik_ResUpdater
         });
         //等待第二步 执行下载操作
         yield return new WaitUntil(() => UpdateStep == 3);
-        if (ServerResinfoTxt == null)
-            yield break;
-        FileTool.SaveStringToFile(m_Path + LocalResInfoFileName, ServerResinfoTxt);
-        ServerResInfotDic = ReadResInfoStr(ServerResinfoTxt);
+        if (ServerResinfoTxt != null)
+            FileTool.SaveStringToFile(m_Path + LocalResInfoFileName, ServerResinfoTxt);
+        ServerResInfotDic = ReadResInfoStr(ServerResinfoTxt ?? string.Empty);
         yield return 0;
         //第三步 比较得出文件差异，形成下载列表
         CheckDownLoadList();
@@ -134,9 +133,8 @@ internal class Solsavik_ResUpdater
             if (www.error != null)
             {
                 Debug.LogError(www.error + " 文件名:" + DownLoadList[i].Name);
-                yield break;
             }
-            if (www.isDone)
+            else if (www.isDone)
             {
                 FileTool.SaveFile(m_Path, DownLoadList[i].Name, www.bytes, www.bytes.Length);
             }

@@ -48,7 +48,7 @@ public class EntryTests
         return "http://localhost:" + port + "/TouHouServer/";
     }
 
-    /// <summary>A second start downloads only the table whose MD5 no longer matches, and opens login after 3 s; a failed download keeps the saved copies.</summary>
+    /// <summary>A second start downloads only the table whose MD5 no longer matches, and opens login after 3 s; a failed download keeps the saved copies and still opens login.</summary>
     [Fact]
     public void SecondStartDownloadsOnlyChangedTables()
     {
@@ -71,7 +71,7 @@ public class EntryTests
             }
             Assert.Equal(server.Game.T.Served("Card"), File.ReadAllBytes(Path.Combine(dir, "Card")));
         }
-        // A list that fails, then a table that fails: the saved copies stay and the start goes no further.
+        // A list that fails, then a table that fails: the saved copies stay and the start still opens login.
         string info = File.ReadAllText(Path.Combine(dir, "ResInfo")), failingCard = "Card,http://localhost:1/Card,X,1#";
         HttpListener list;
         foreach (string url in new[] { "http://localhost:1/DownLoadList.txt", Answering(failingCard, out list) })
@@ -79,8 +79,7 @@ public class EntryTests
             using (Player p = new Player(server, dir))
             {
                 p.GM.RES_LIST_URL = url;
-                p.WaitFor(() => Time.time > 4);
-                Assert.Equal("PreLoading", p.Screen);
+                p.WaitFor(() => p.Screen == "LoginScene");
             }
             Assert.Equal(info, File.ReadAllText(Path.Combine(dir, "ResInfo")));
             info = failingCard;
